@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
-using UnityStandardAssets.CinematicEffects;
 using UnityEngine.Advertisements;
 
 namespace Survival
