@@ -322,7 +322,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		else if (bagCells.Count < inventory.items.Count)
 		{
-			for (int j = 0; j < inventory.items.Count - bagCells.Count; j++)
+			for (int j = bagCells.Count; j < inventory.items.Count; j++)
 			{
 				GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.bag.bagItemCellPrefab);
 				CHARACTER_UI_Bag_ItemCell component = gameObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();
@@ -1091,7 +1091,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		else if (containerCells.Count < container.items.Count)
 		{
-			for (int j = 0; j < container.items.Count - containerCells.Count; j++)
+			for (int j = containerCells.Count; j < container.items.Count; j++)
 			{
 				GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.container.containerItemCellPrefab);
 				CHARACTER_UI_Bag_ItemCell component = gameObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();

@@ -173,15 +173,13 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Both shadow handlers show the On button and turn music on.
+	/// Each shadow handler swaps the On and Off buttons, as the sound and music pairs do.
 	/// </summary>
 	public void OnShadowsOnButton()
 	{
 		UISounds.PlayClick();
-		shadowsButtonOn.SetActive(true);
-		shadowsButtonOff.SetActive(false);
-		Sounds.MusicEnabled = true;
-		MusicPlayer.Instance.Enabled(true);
+		shadowsButtonOn.SetActive(false);
+		shadowsButtonOff.SetActive(true);
 	}
 	
 	public void OnShadowsOffButton()
@@ -189,8 +187,6 @@ public class MainMenu : MonoBehaviour {
 		UISounds.PlayClick();
 		shadowsButtonOn.SetActive(true);
 		shadowsButtonOff.SetActive(false);
-		Sounds.MusicEnabled = true;
-		MusicPlayer.Instance.Enabled(true);
 	}
 
 	public void OnMoreAppsButton()

@@ -9,7 +9,7 @@ public class gBanner : MonoBehaviour {
 	
 	public string gamePackageName;
 	
-	private string bannerServerURL = "http://203.0.113.10/banners/";
+	public string bannerServerURL;
 	
 	public Image uiBannerImg;
 	public string bannerAppURL = string.Empty;

@@ -5,6 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
+	[Serializable]
 	public struct Vector3
 	{
 		public float x, y, z;
@@ -56,6 +57,7 @@ namespace UnityEngine
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 	}
 
+	[Serializable]
 	public struct Vector2
 	{
 		public float x, y;
@@ -86,6 +88,7 @@ namespace UnityEngine
 	/// <summary>
 	/// Rotation as a unit quaternion. Euler angles follow the engine's order: Z, then X, then Y.
 	/// </summary>
+	[Serializable]
 	public struct Quaternion
 	{
 		public float x, y, z, w;
@@ -254,6 +257,7 @@ namespace UnityEngine
 		}
 	}
 
+	[Serializable]
 	public struct Color
 	{
 		public float r, g, b, a;
@@ -274,6 +278,7 @@ namespace UnityEngine
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
+	[Serializable]
 	public struct Rect
 	{
 		public float x, y, width, height;
