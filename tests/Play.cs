@@ -1,0 +1,59 @@
+// Plays the program as its start does: a fresh run of the host with its own saves file, and typed
+// commands.
+using System.IO;
+using Survival;
+using UnityEngine;
+
+static class Play
+{
+	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs");
+
+	/// <summary>A new run on the main menu; keepPrefs keeps the saves and settings of the last run.</summary>
+	public static string Start(bool keepPrefs = false)
+	{
+		if (!keepPrefs)
+		{
+			File.Delete(PrefsFile);
+		}
+		System.Environment.SetEnvironmentVariable("PLAYER_PREFS_FILE", PrefsFile);
+		UnityEngine.Random.InitState(7);
+		GameHost.Start();
+		return GameHost.Execute("show");
+	}
+
+	/// <summary>A new game from a new run, in play.</summary>
+	public static string NewGame()
+	{
+		Start();
+		return Do("click newGameButton", "wait 2", "show");
+	}
+
+	/// <summary>Runs the commands in turn and returns what the last one printed.</summary>
+	public static string Do(params string[] commands)
+	{
+		string output = "";
+		foreach (string command in commands)
+		{
+			output = GameHost.Execute(command);
+		}
+		return output;
+	}
+
+	public static PlayerController Player => PlayerController.Instance;
+
+	/// <summary>Puts count of the catalogue item id in the player's bag.</summary>
+	public static ITEM Give(int id, int count = 1) => Player.inventory.AddItemFromDB_R(id, count);
+
+	public static int Count(int id)
+	{
+		int n = 0;
+		foreach (ITEM item in Player.inventory.items)
+		{
+			if (item.ID == id)
+			{
+				n += item.count;
+			}
+		}
+		return n;
+	}
+}
