@@ -6,7 +6,7 @@ using UnityEngine;
 
 static class Play
 {
-	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs");
+	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + System.Environment.ProcessId);
 
 	/// <summary>A new run on the main menu; keepPrefs keeps the saves and settings of the last run.</summary>
 	public static string Start(bool keepPrefs = false)
