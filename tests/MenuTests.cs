@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -15,13 +14,6 @@ using Xunit;
 
 public class MenuTests
 {
-	/// <summary>A new run; the sound settings are read again from the saves file, as a new process reads them.</summary>
-	static string Run(bool keepPrefs = false)
-	{
-		typeof(Sounds).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		return Play.Start(keepPrefs);
-	}
-
 	/// <summary>What the commands print on standard output (store addresses).</summary>
 	static string Printed(params string[] commands)
 	{
@@ -46,7 +38,7 @@ public class MenuTests
 	[Fact]
 	public void NewGameGoesThroughLoadingToAFreshGame()
 	{
-		Run();
+		Play.Start();
 		string screen = Play.Do("click newGameButton", "show");
 		Assert.Contains("loadingLabel: \"Loading...\"", screen);
 		var bar = new List<float>();
@@ -77,7 +69,7 @@ public class MenuTests
 		Play.Do("click menuButton");
 		string date = PlayerPrefs.GetString("SavingTime1");
 
-		string menu = Run(true);
+		string menu = Play.Start(true);
 		Assert.Contains("[continueButton]", menu);
 		string saves = Play.Do("click continueButton", "show");
 		Assert.Contains("[loadButton0] \"--------------\"", saves);
@@ -95,7 +87,7 @@ public class MenuTests
 	{
 		try
 		{
-			Run();
+			Play.Start();
 			string screen = Play.Do("click settingsButton", "show");
 			Assert.DoesNotContain("[newGameButton]", screen);
 			Assert.Contains("[soundButtonOn]", screen);
@@ -107,7 +99,7 @@ public class MenuTests
 			Assert.True(Muted);
 			Assert.Contains("[newGameButton]", Play.Do("key Escape", "show"));
 
-			Run(true);
+			Play.Start(true);
 			Assert.True(Muted);
 			screen = Play.Do("click settingsButton", "show");
 			Assert.Contains("[soundButtonOff]\n[musicButtonOff]\n[shadowsButtonOn]", screen);
@@ -121,14 +113,14 @@ public class MenuTests
 		}
 		finally
 		{
-			Run();
+			Play.Start();
 		}
 	}
 
 	[Fact]
 	public void StoreButtonsOpenTheirStoreAddresses()
 	{
-		Run();
+		Play.Start();
 		string printed = Printed("click moreAppsButton", "click reviewButton");
 		Assert.Matches(@"^open market://search\?q=\S+\nopen market://details\?id=\S+\n$", printed.Replace("\r", ""));
 	}
@@ -203,7 +195,7 @@ public class MenuTests
 		Environment.SetEnvironmentVariable("BANNER_SERVER_URL", url);
 		try
 		{
-			Run();
+			Play.Start();
 			return Play.Do("wait 0.2", "show");
 		}
 		finally
@@ -263,7 +255,7 @@ public class MenuTests
 	[Fact]
 	public void MenuShowsOneVideoAdPerVisit()
 	{
-		Run();
+		Play.Start();
 		Play.Do("wait 1");
 		Assert.Equal(0, Advertisement.shown);
 		Advertisement.ReadyForTest(ShowResult.Finished);

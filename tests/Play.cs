@@ -1,6 +1,7 @@
 // Plays the program as its start does: a fresh run of the host with its own saves file, and typed
 // commands.
 using System.IO;
+using System.Reflection;
 using Survival;
 using UnityEngine;
 
@@ -8,9 +9,13 @@ static class Play
 {
 	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + System.Environment.ProcessId);
 
-	/// <summary>A new run on the main menu; keepPrefs keeps the saves and settings of the last run.</summary>
+	/// <summary>
+	/// A new run on the main menu; keepPrefs keeps the saves and settings of the last run. The
+	/// sound settings are read again from the saves file, as a new process reads them.
+	/// </summary>
 	public static string Start(bool keepPrefs = false)
 	{
+		typeof(Sounds).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		if (!keepPrefs)
 		{
 			File.Delete(PrefsFile);
