@@ -214,9 +214,15 @@ static class Prefabs
 		});
 	}
 
+	/// <summary>A tree's far model, which casts no shadow.</summary>
 	public static GameObject FarTreeModel()
 	{
-		return EngineHost.Prefab(() => Model("FarTree"));
+		return EngineHost.Prefab(delegate
+		{
+			GameObject go = Model("FarTree");
+			go.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+			return go;
+		});
 	}
 
 	/// <summary>A stone model at one stage of mining; later stages are lower.</summary>

@@ -654,9 +654,9 @@ namespace Survival
 
 					UISounds.PlaySound("attack");
 
-					// When the count does not exceed 2 the stack is dropped and the empty sprite
+					// When the count does not exceed 1 the stack is dropped and the empty sprite
 					// is shown, so the next Attack finds no ammo.
-					if(ammo.count > 2) {
+					if(ammo.count > 1) {
 						ammo.count--;
 						Game.Instance.gameUI.attackButtonCountText.text = ammo.count.ToString();
 					}
@@ -704,7 +704,7 @@ namespace Survival
 
 					UISounds.PlaySound("attack");
 
-					if(ammo.count > 2) {
+					if(ammo.count > 1) {
 						ammo.count--;
 						Game.Instance.gameUI.attackButtonCountText.text = ammo.count.ToString();
 					}
