@@ -43,7 +43,7 @@ public class CombatTests
 
 	static Animal Beast(string name) => All<Animal>().Find(a => a.name == name);
 
-	/// <summary>The live scenery object so named standing at a point, or null.</summary>
+	/// <summary>The live scenery object so named (any, for null) standing at a point, or null.</summary>
 	static GameObject At(string name, Vector3 point) => All<Renderer>().Find(r => (name == null || r.gameObject.name == name) && Vector3.Distance(r.transform.position, point) < 0.1f)?.gameObject;
 
 	static string LastSound() => GameHost.Find("UISounds").GetComponent<AudioSource>().lastPlayed.name;
@@ -342,7 +342,7 @@ public class CombatTests
 		Stand(stoneAt - new Vector3(0f, 0f, 2.5f), stoneAt + Vector3.up);
 		Play.Player.HitTarget();
 		Stand(new Vector3(20f, 0f, 20f), treeAt);
-		Play.Do("stick 0 -1", "wait 6", "stick 0 0");
+		Play.Do("stick 0 -1", "wait 3", "stick 0 0");
 		Play.Player.transform.position = new Vector3(20f, 0f, -700f);
 		Play.Do("wait 0.5");
 		Assert.Empty(All<Stone>());
