@@ -65,7 +65,7 @@ namespace Survival
 			}
 			else
 			{
-				light.intensity = maxLightIntensity;
+				light.intensity = lightIntensity = maxLightIntensity;
 				flame.emissionRate = flameRate;
 				lightIntensitySpeed = 0.0f;
 				off = false;
