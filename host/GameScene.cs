@@ -89,7 +89,7 @@ static class GameScene
 		ui.attackButton = Ui.Add<EventTrigger>("attackButton", gui);
 		ui.attackButton.gameObject.AddComponent<Image>();
 		ui.attackButtonSprite = Ui.Add<Image>("attackButtonSprite", ui.attackButton.transform, false);
-		ui.attackButtonCountText = Ui.Add<Text>("attackButtonCountText", ui.attackButton.transform, false);
+		ui.attackButtonCountText = Ui.Add<Text>("attackButtonCountText", ui.attackButtonSprite.transform, false);
 
 		ui.weaponButton = Ui.Button("weaponButton", gui, null);
 		ui.weaponButtonSprite = Ui.Add<Image>("weaponButtonSprite", ui.weaponButton.transform);
