@@ -253,11 +253,17 @@ public static class GameHost
 		return System.Math.Round(value, 1).ToString("0.#");
 	}
 
-	/// <summary>A text on a button's child is shown as part of the button.</summary>
+	/// <summary>A text inside a button is shown as part of the button.</summary>
 	static bool InButton(GameObject go)
 	{
-		Transform parent = go.transform.parent;
-		return parent != null && (parent.GetComponent<Button>() != null || parent.GetComponent<EventTrigger>() != null);
+		for (Transform parent = go.transform.parent; parent != null; parent = parent.parent)
+		{
+			if (parent.GetComponent<Button>() != null || parent.GetComponent<EventTrigger>() != null)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// <summary>The shortest end of the path that picks out this object alone among others.</summary>
@@ -283,7 +289,17 @@ public static class GameHost
 	{
 		string sprite = SpriteName(go);
 		var texts = new List<string>();
-		foreach (Transform child in go.transform)
+		AddHints(go.transform, ref sprite, texts);
+		if (sprite != null)
+		{
+			texts.Insert(0, sprite);
+		}
+		return string.Join(" ", texts);
+	}
+
+	static void AddHints(Transform parent, ref string sprite, List<string> texts)
+	{
+		foreach (Transform child in parent)
 		{
 			if (!child.gameObject.activeInHierarchy)
 			{
@@ -298,12 +314,8 @@ public static class GameHost
 			{
 				texts.Add(int.TryParse(text.text, out int count) ? "x" + count : "\"" + text.text + "\"");
 			}
+			AddHints(child, ref sprite, texts);
 		}
-		if (sprite != null)
-		{
-			texts.Insert(0, sprite);
-		}
-		return string.Join(" ", texts);
 	}
 
 	static string SpriteName(GameObject go)
