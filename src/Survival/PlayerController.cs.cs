@@ -295,7 +295,7 @@ namespace Survival
                     {
                         if (_oxygen > 0f)
                         {
-                            Oxygen -= Time.fixedDeltaTime;
+                            Oxygen -= Time.deltaTime;
                         }
                         Level.Instance.UnderWater = true;
                         torchScript.Extinguish();
@@ -304,7 +304,7 @@ namespace Survival
                     {
                         if (_oxygen < 20f)
                         {
-                            Oxygen += 4f * Time.fixedDeltaTime;
+                            Oxygen += 4f * Time.deltaTime;
                         }
                         Level.Instance.UnderWater = false;
                     }
