@@ -9,9 +9,6 @@ using Xunit;
 
 public class SurvivalTests
 {
-	/// <summary>Pause, Saves, slot i, as a player saves.</summary>
-	static void Save(int slot) => Play.Do("click pauseButton", "click savesButton", "click saveButton" + slot);
-
 	/// <summary>Runs frames until ready holds, 6 s at most.</summary>
 	static void WaitFor(System.Func<bool> ready)
 	{
@@ -26,14 +23,6 @@ public class SurvivalTests
 	{
 		WaitFor(() => Game.Instance != null && Game.Instance.state != Game.GameState.None);
 		return Play.Do("show");
-	}
-
-	/// <summary>A new run of the program that loads slot i from the main menu.</summary>
-	static string Load(int slot)
-	{
-		Play.Start(keepPrefs: true);
-		Play.Do("click continueButton", "click loadButton" + slot);
-		return WaitForPlay();
 	}
 
 	static int Animals() => EngineHost.AllObjects().Count(go => go.GetComponent<Animal>() != null);
@@ -74,7 +63,10 @@ public class SurvivalTests
 		Assert.DoesNotContain("<LeftHand>", xml);
 		Assert.Contains("<Trees>1,1,0,10;2,0,6,10;</Trees>", xml);
 
-		screen = Load(0);
+		// A new run of the program loads it from the main menu.
+		Play.Start(keepPrefs: true);
+		Play.Do("click continueButton", "click loadButton0");
+		screen = WaitForPlay();
 		p = Play.Player;
 		Assert.Contains("state: Game", screen);
 		Assert.DoesNotContain("[mapButton]", screen);
@@ -177,9 +169,12 @@ public class SurvivalTests
 	public void MapButtonShowsAfterASaveThatUsedTheMapAndTheMapStopsTime()
 	{
 		Assert.DoesNotContain("[mapButton]", Play.NewGame());
+		// Saved and loaded again in the same run.
 		SavedData.mapUsed = true;
-		Save(2);
-		Assert.Contains("[mapButton]", Load(2));
+		Play.Do("click pauseButton", "click savesButton", "click saveButton2");
+		Assert.Matches(@"\[loadButton2\] ""\d+/", Play.Do("click menuButton", "click continueButton", "show"));
+		Play.Do("click loadButton2");
+		Assert.Contains("[mapButton]", WaitForPlay());
 		UITween pulse = Game.Instance.gameUI.mapButton.GetComponent<UITween>();
 		pulse.Enabled = true;
 		float day = Level.Instance.dayTimer;
