@@ -206,9 +206,8 @@ public class SurvivalTests
 		Play.Do("wait 2");
 		Assert.InRange(level.dayTimer, 301f, 302.1f);
 		Assert.Equal(0, Animals());
-		Play.Do("click pauseButton");
 		float day = level.dayTimer;
-		Play.Do("wait 1");
+		Play.Do("click pauseButton", "wait 1");
 		Assert.Equal(day, level.dayTimer);
 		Play.Do("click playButton");
 		level.dayTimer = level.dayLength - 0.5f;
