@@ -244,6 +244,7 @@ public static class GameHost
 		if (camera != null)
 		{
 			lines.AddRange(InView(camera));
+			lines.AddRange(Previews(camera));
 		}
 		return string.Join("\n", lines);
 	}
@@ -340,6 +341,26 @@ public static class GameHost
 		}
 		seen.Sort((a, b) => a.Key.CompareTo(b.Key));
 		return seen.ConvertAll(pair => pair.Value);
+	}
+
+	/// <summary>
+	/// The building being placed, as its preview's tint tells: green where it may stand, red where
+	/// not, and how far it is: "preview StoneFoundation(Clone) green 2.2m".
+	/// </summary>
+	static List<string> Previews(Camera camera)
+	{
+		var list = new List<string>();
+		foreach (GameObject go in EngineHost.AllObjects())
+		{
+			TempBuildingItem preview = go.GetComponent<TempBuildingItem>();
+			if (preview != null && go.activeInHierarchy)
+			{
+				Color tint = preview.renderers[0].materials[0].GetColor("_TintColor");
+				float distance = (go.transform.position - camera.transform.position).magnitude;
+				list.Add("preview " + go.name + (tint.g > tint.r ? " green " : " red ") + distance.ToString("0.0") + "m");
+			}
+		}
+		return list;
 	}
 
 	/// <summary>The middle of the collider, where the object's body is, rather than its root at its feet.</summary>
