@@ -81,13 +81,12 @@ namespace UnityEngine
 		public float volume = 1;
 		public bool mute;
 		public bool loop;
-		public bool isPlaying { get; private set; }
 		/// <summary>The clip played last, kept as a record.</summary>
 		public AudioClip lastPlayed { get; private set; }
 
-		public void Play() { isPlaying = clip != null; lastPlayed = clip; }
-		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
+		public void Play() { lastPlayed = clip; }
+		public void Stop() { }
+		public void Pause() { }
 		public void PlayOneShot(AudioClip shot) { lastPlayed = shot; }
 	}
 
@@ -119,7 +118,6 @@ namespace UnityEngine
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-		public bool applyRootMotion;
 		public Vector3 deltaPosition => Vector3.zero;
 
 		/// <summary>Host surface: gives this animator a state, with its events as (time, method) pairs.</summary>
@@ -140,11 +138,6 @@ namespace UnityEngine
 			return l;
 		}
 
-		/// <summary>The state playing on the layer, or null.</summary>
-		public string CurrentState(int layer) => GetLayer(layer).state?.name;
-
-		public void Play(string stateName) { Play(stateName, 0, 0); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			Layer l = GetLayer(Math.Max(layer, 0));
@@ -158,18 +151,14 @@ namespace UnityEngine
 			bools[param] = value;
 			if (value && !old && states.Exists(s => s.name == param)) Play(param, 0, 0);
 		}
-		public bool GetBool(string param) => bools.TryGetValue(param, out bool v) && v;
 
-		public void SetFloat(string param, float value) { floats[param] = value; }
 		public void SetFloat(string param, float value, float dampTime, float deltaTime)
 		{
-			float v = GetFloat(param);
+			floats.TryGetValue(param, out float v);
 			floats[param] = dampTime <= 0 ? value : v + (value - v) * Mathf.Clamp01(deltaTime / dampTime);
 		}
-		public float GetFloat(string param) => floats.TryGetValue(param, out float v) ? v : 0;
 
 		public void SetLayerWeight(int layer, float weight) { GetLayer(layer).weight = weight; }
-		public float GetLayerWeight(int layer) => GetLayer(layer).weight;
 
 		internal void Advance(float dt)
 		{
@@ -203,7 +192,6 @@ namespace UnityEngine
 		bool hasPath;
 		Vector3 target;
 
-		public Vector3 destination => target;
 		public Vector3 desiredVelocity { get; private set; }
 
 		public bool SetDestination(Vector3 point)

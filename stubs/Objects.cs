@@ -39,7 +39,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, null, null, parent);
 		public static Object Instantiate(Object original) => Clone(original, null, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation, null);
 
@@ -86,7 +85,6 @@ namespace UnityEngine
 		public int layer;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (tf.parent == null || tf.parent.gameObject.activeInHierarchy);
-		public bool CompareTag(string t) => m_Tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -169,7 +167,6 @@ namespace UnityEngine
 		public Transform transform => go.tf;
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
-		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
@@ -180,7 +177,6 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isActiveAndEnabled => m_Enabled && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -195,7 +191,6 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 
-		public void StopAllCoroutines() { EngineHost.coroutines.RemoveAll(c => c.owner == this); }
 	}
 
 	public class YieldInstruction { }
@@ -248,7 +243,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-		public Vector3 GetPoint(float distance) => origin + dir * distance;
 	}
 
 	public struct RaycastHit
@@ -22,8 +21,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	[Flags]
@@ -33,8 +30,6 @@ namespace UnityEngine
 		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
 	}
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
@@ -43,14 +38,7 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public RigidbodyConstraints constraints;
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if (mode == ForceMode.Force) velocity += force / mass * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else velocity += force;
-		}
+		public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
 	}
 
 	public abstract class Collider : Component

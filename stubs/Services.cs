@@ -34,7 +34,6 @@ namespace UnityEngine
 		/// <summary>A key the host presses goes down and up within one frame.</summary>
 		public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => pressed.Contains(key);
-		public static bool GetKey(KeyCode key) => pressed.Contains(key);
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0;
 	}
 
@@ -127,7 +126,6 @@ namespace UnityEngine
 			Values.TryGetValue(key, out string v) && v.Length > 0 && v[0] == kind ? v.Substring(1) : null;
 
 		public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, "s" + value); }
 
 		public static int GetInt(string key, int defaultValue = 0)
@@ -136,17 +134,9 @@ namespace UnityEngine
 			return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0)
-		{
-			string v = Get(key, 'f');
-			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-		}
-
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
 		public static void DeleteAll() { Values.Clear(); Write(); }
-		public static void Save() { }
 	}
 
 	public class TextAsset : Object
@@ -167,12 +157,8 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-			new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+			new Sprite { name = texture != null ? texture.name : "" };
 	}
 
 	public static class Resources
@@ -217,8 +203,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone => true;
-		public byte[] bytes => data;
 		public string text => Encoding.UTF8.GetString(data);
 
 		public WWW(string url)
