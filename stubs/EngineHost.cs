@@ -99,7 +99,6 @@ namespace UnityEngine
 					if (c is Animator anim && anim.enabled && !c.destroyed) anim.Advance(dt);
 				}
 			}
-			Call("LateUpdate");
 			EndOfFrame();
 			Input.pressed.Clear();
 			Input.axes.Clear();
