@@ -63,13 +63,7 @@ static class GameScene
 		Ui.Button("savesButton", pause, game.OnOpenSavesButton);
 
 		Transform saves = game.savesGUI.transform;
-		game.saveDates = new Text[3];
-		for (int i = 0; i < game.saveDates.Length; i++)
-		{
-			int slot = i;
-			Button save = Ui.Button("saveButton" + i, saves, delegate { game.OnSaveButton(slot); });
-			game.saveDates[i] = Ui.Add<Text>("saveDate" + i, save.transform);
-		}
+		game.saveDates = Ui.Slots("saveButton", saves, game.OnSaveButton);
 		Ui.Button("closeSavesButton", saves, game.OnCloseSavesButton);
 
 		Ui.Button("closeMapButton", game.mapGUI.transform, game.OnCloseMapButton);

@@ -26,13 +26,7 @@ static class MenuScenes
 
 		menu.savesLayer = Ui.Node("savesLayer", root.transform, false);
 		Transform saves = menu.savesLayer.transform;
-		menu.saveDates = new Text[3];
-		for (int i = 0; i < menu.saveDates.Length; i++)
-		{
-			int slot = i;
-			Button load = Ui.Button("loadButton" + i, saves, delegate { menu.OnLoadGame(slot); });
-			menu.saveDates[i] = Ui.Add<Text>("saveDate" + i, load.transform);
-		}
+		menu.saveDates = Ui.Slots("loadButton", saves, menu.OnLoadGame);
 		Ui.Button("backButton", saves, menu.OnEscapeButton);
 
 		menu.settingsLayer = Ui.Node("settingsLayer", root.transform, false);

@@ -143,59 +143,59 @@ static class Prefabs
 		return go;
 	}
 
-	/// <summary>A bag or container cell: the button and background on the root, so a click on the cell selects it.</summary>
-	public static GameObject ItemCell(string name)
+	/// <summary>
+	/// A UI prefab: a root named name with T, set up by setUp, whose other unset references become
+	/// children named after their fields.
+	/// </summary>
+	static GameObject UiPrefab<T>(string name, System.Action<T, RectTransform> setUp) where T : Component
 	{
 		return EngineHost.Prefab(delegate
 		{
 			GameObject root = Ui.Node(name, null);
-			CHARACTER_UI_Bag_ItemCell cell = root.AddComponent<CHARACTER_UI_Bag_ItemCell>();
-			cell.rtform = (RectTransform)root.transform;
-			cell.background = root.AddComponent<Image>();
-			cell.button = root.AddComponent<Button>();
-			Ui.Fill(cell, root.transform);
+			T component = root.AddComponent<T>();
+			setUp(component, (RectTransform)root.transform);
+			Ui.Fill(component, root.transform);
 			return root;
+		});
+	}
+
+	/// <summary>A bag or container cell: the button and background on the root, so a click on the cell selects it.</summary>
+	public static GameObject ItemCell(string name)
+	{
+		return UiPrefab<CHARACTER_UI_Bag_ItemCell>(name, delegate(CHARACTER_UI_Bag_ItemCell cell, RectTransform root)
+		{
+			cell.rtform = root;
+			cell.background = root.gameObject.AddComponent<Image>();
+			cell.button = root.gameObject.AddComponent<Button>();
 		});
 	}
 
 	public static GameObject RecipeCell()
 	{
-		return EngineHost.Prefab(delegate
+		return UiPrefab<CHARACTER_UI_CraftingItem>("RecipeCell", delegate(CHARACTER_UI_CraftingItem cell, RectTransform root)
 		{
-			GameObject root = Ui.Node("RecipeCell", null);
-			CHARACTER_UI_CraftingItem cell = root.AddComponent<CHARACTER_UI_CraftingItem>();
-			cell.rtform = (RectTransform)root.transform;
-			cell.itemBackground = root.AddComponent<Image>();
-			cell.button = root.AddComponent<Button>();
-			Ui.Fill(cell, root.transform);
-			return root;
+			cell.rtform = root;
+			cell.itemBackground = root.gameObject.AddComponent<Image>();
+			cell.button = root.gameObject.AddComponent<Button>();
 		});
 	}
 
 	public static GameObject IngredientCell()
 	{
-		return EngineHost.Prefab(delegate
+		return UiPrefab<CHARACTER_UI_CraftingIngredient>("IngredientCell", delegate(CHARACTER_UI_CraftingIngredient cell, RectTransform root)
 		{
-			GameObject root = Ui.Node("IngredientCell", null);
-			CHARACTER_UI_CraftingIngredient cell = root.AddComponent<CHARACTER_UI_CraftingIngredient>();
-			cell.rtform = (RectTransform)root.transform;
-			cell.ingredientBackground = root.AddComponent<Image>();
-			Ui.Fill(cell, root.transform);
-			return root;
+			cell.rtform = root;
+			cell.ingredientBackground = root.gameObject.AddComponent<Image>();
 		});
 	}
 
 	/// <summary>A pickup message that fades in, stays and fades out over its 7 s.</summary>
 	public static GameObject Message()
 	{
-		return EngineHost.Prefab(delegate
+		return UiPrefab<InventoryMessage>("Message", delegate(InventoryMessage message, RectTransform root)
 		{
-			GameObject root = Ui.Node("Message", null);
-			InventoryMessage message = root.AddComponent<InventoryMessage>();
-			message.rtform = (RectTransform)root.transform;
+			message.rtform = root;
 			message.opacityCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(6f, 1f), new Keyframe(7f, 0f));
-			Ui.Fill(message, root.transform);
-			return root;
 		});
 	}
 

@@ -39,6 +39,19 @@ static class Ui
 		return button;
 	}
 
+	/// <summary>The three save slots: buttons named name + slot, each with its date text, calling click with the slot.</summary>
+	public static Text[] Slots(string name, Transform parent, System.Action<int> click)
+	{
+		var dates = new Text[3];
+		for (int i = 0; i < dates.Length; i++)
+		{
+			int slot = i;
+			Button slotButton = Button(name + i, parent, delegate { click(slot); });
+			dates[i] = Add<Text>("saveDate" + i, slotButton.transform);
+		}
+		return dates;
+	}
+
 	public static RectTransform Rect(string name, Transform parent)
 	{
 		return (RectTransform)Node(name, parent).transform;
