@@ -24,17 +24,7 @@ public class BuildingTests
 		return Regex.Match(Play.Do("look " + look, "wait 0.2", "show"), "(?m)^preview .*$").Value;
 	}
 
-	static Transform Preview
-	{
-		get
-		{
-			foreach (GameObject go in EngineHost.AllObjects())
-			{
-				if (go.GetComponent<TempBuildingItem>() != null) return go.transform;
-			}
-			return null;
-		}
-	}
+	static Transform Preview => Play.All<TempBuildingItem>()[0].transform;
 
 	/// <summary>A building of the catalogue item id standing at x, y, z turned by yaw.</summary>
 	static GameObject Put(int id, float x, float y, float z, float yaw = 0f)

@@ -27,24 +27,8 @@ public class CombatTests
 		Play.Player.fps.SetYRotation(Mathf.Atan2(lookAt.x - at.x, lookAt.z - at.z) * Mathf.Rad2Deg);
 	}
 
-	static List<T> All<T>() where T : Component
-	{
-		var list = new List<T>();
-		foreach (GameObject go in EngineHost.AllObjects())
-		{
-			T c = go.GetComponent<T>();
-			if (c != null)
-			{
-				list.Add(c);
-			}
-		}
-		return list;
-	}
-
-	static Animal Beast(string name) => All<Animal>().Find(a => a.name == name);
-
 	/// <summary>The live scenery object so named (any, for null) standing at a point, or null.</summary>
-	static GameObject At(string name, Vector3 point) => All<Renderer>().Find(r => (name == null || r.gameObject.name == name) && Vector3.Distance(r.transform.position, point) < 0.1f)?.gameObject;
+	static GameObject At(string name, Vector3 point) => Play.All<Renderer>().Find(r => (name == null || r.gameObject.name == name) && Vector3.Distance(r.transform.position, point) < 0.1f)?.gameObject;
 
 	static string LastSound() => GameHost.Find("UISounds").GetComponent<AudioSource>().lastPlayed.name;
 
@@ -141,7 +125,7 @@ public class CombatTests
 		Play.Player.HitTarget();
 		Assert.Equal(149.7f, axe.durability, 3);
 		Assert.Equal("Sounds/attack", LastSound());
-		Animal wolf = Beast("Wolf");
+		Animal wolf = Play.Animal("Wolf");
 		wolf.transform.position = treeAt - Vector3.forward * 4f;
 		Play.Player.HitTarget();
 		Assert.InRange(wolf.Health, 40f - 14.4f, 40f - 9.6f);
@@ -170,7 +154,7 @@ public class CombatTests
 		string screen = Play.Do("wait 0.6", "release attackButton", "wait 0.8", "show");
 		Assert.Contains("<attackButton> _Items/Pics/Arrow x1", screen);
 		Assert.Contains("text: \"Deer\"", screen);
-		Assert.InRange(Beast("Deer").Health, 30f - 24f, 30f - 16f);
+		Assert.InRange(Play.Animal("Deer").Health, 30f - 24f, 30f - 16f);
 		Assert.DoesNotContain("text: \"Deer\"", Play.Do("wait 4", "show"));
 		screen = Play.Do("press attackButton", "wait 1.1", "release attackButton", "show");
 		Assert.Contains("<attackButton> Pics/ArrowEmpty x0", screen);
@@ -186,7 +170,7 @@ public class CombatTests
 		Equip(30501);
 		Equip(40001);
 		Play.Do("click weaponButton", "look 180 0", "press attackButton", "wait 1.05", "release attackButton");
-		Arrow arrow = All<Arrow>()[0];
+		Arrow arrow = Play.All<Arrow>()[0];
 		Rigidbody body = arrow.GetComponent<Rigidbody>();
 		Assert.Null(arrow.transform.parent);
 		Assert.Equal(20f, arrow.damage);
@@ -194,7 +178,7 @@ public class CombatTests
 		Assert.True(body.velocity.y < -1f);
 		Assert.True(arrow.transform.position.z < 15f);
 		Play.Do("wait 1");
-		Assert.Empty(All<Arrow>());
+		Assert.Empty(Play.All<Arrow>());
 	}
 
 	[Fact]
@@ -207,9 +191,9 @@ public class CombatTests
 		Equip(30601);
 		Play.Do("click weaponButton", "look 180 0", "press attackButton", "wait 0.3");
 		Assert.NotNull(GameHost.Find("crossbowBoltModelPos/Bolt"));
-		Assert.Empty(All<Arrow>());
+		Assert.Empty(Play.All<Arrow>());
 		Play.Do("wait 0.3");
-		Arrow bolt = All<Arrow>()[0];
+		Arrow bolt = Play.All<Arrow>()[0];
 		Assert.Equal(30f, bolt.damage);
 		Assert.Equal(1, Hands.Ammo.count);
 		// The shot's own clip reloads and arms again before the next one.
@@ -251,7 +235,7 @@ public class CombatTests
 		Assert.Contains("Wolf(Clone) 1.3m ahead", screen);
 		Assert.True(Play.Player.Health < 100f);
 		screen = Play.Do("click weaponButton", "press attackButton", "wait 6", "release attackButton", "show");
-		Assert.True(Beast("Wolf").IsDead);
+		Assert.True(Play.Animal("Wolf").IsDead);
 		Assert.Contains("[actionButton] Pics/Hand", screen);
 		screen = Play.Do("click actionButton", "show");
 		Assert.Contains("name: \"Wolf\"", screen);
@@ -262,7 +246,7 @@ public class CombatTests
 	public void HitAnimalsFightBackOrFleeAsTheirKindSays()
 	{
 		Play.NewGame();
-		Animal wolf = Beast("Wolf"), deer = Beast("Deer");
+		Animal wolf = Play.Animal("Wolf"), deer = Play.Animal("Deer");
 		Vector3 player = Play.Player.transform.position;
 		wolf.transform.position = player + new Vector3(14f, 0f, 14f);
 		deer.transform.position = player + new Vector3(-14f, 0f, 14f);
@@ -287,31 +271,31 @@ public class CombatTests
 		AnimalData data = Location.animalController.animalData[1];
 		data.removeTime = 1f;
 		data.spawnTime = 1f;
-		Animal deer = Beast("Deer");
+		Animal deer = Play.Animal("Deer");
 		deer.GetHit(100f);
 		Container corpse = deer.GetComponent<Container>();
 		Assert.Equal(16, deer.gameObject.layer);
 		Assert.InRange(corpse.items.Find(i => i.ID == 20001).count, 1, 3);
 		Assert.InRange(corpse.items.Find(i => i.ID == 10004).count, 1, 2);
 		Play.Do("wait 1.2");
-		Assert.Null(Beast("Deer"));
+		Assert.Null(Play.Animal("Deer"));
 		data.animalTiming = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0f));
 		Play.Do("wait 2");
-		Assert.Null(Beast("Deer"));
+		Assert.Null(Play.Animal("Deer"));
 		data.animalTiming = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
 		Play.Player.fps.SetYRotation(180f);
 		Play.Do("wait 1");
-		Assert.Null(Beast("Deer"));
+		Assert.Null(Play.Animal("Deer"));
 		Play.Player.fps.SetYRotation(0f);
 		Play.Do("wait 0.5");
-		Assert.Equal(deerPoint, Beast("Deer").transform.position);
+		Assert.Equal(deerPoint, Play.Animal("Deer").transform.position);
 	}
 
 	[Fact]
 	public void FarAnimalsHideAndShowAgainNearer()
 	{
 		Play.NewGame();
-		Animal deer = Beast("Deer");
+		Animal deer = Play.Animal("Deer");
 		Play.Player.transform.position = deerPoint - new Vector3(0f, 0f, 78f);
 		Play.Do("wait 0.5");
 		Assert.True(deer.isHidded);
@@ -345,8 +329,8 @@ public class CombatTests
 		Play.Do("stick 0 -1", "wait 3", "stick 0 0");
 		Play.Player.transform.position = new Vector3(20f, 0f, -700f);
 		Play.Do("wait 0.5");
-		Assert.Empty(All<Stone>());
-		Assert.Empty(All<Tree>());
+		Assert.Empty(Play.All<Stone>());
+		Assert.Empty(Play.All<Tree>());
 		Play.Player.transform.position = new Vector3(20f, 0f, 20f);
 		screen = Play.Do("wait 0.5", "show");
 		Assert.DoesNotContain("Tree_LOD 12.2m ahead", screen);
@@ -437,7 +421,7 @@ public class CombatTests
 	public void BoomerangSpinsToTheDeerHurtsItAndEnds()
 	{
 		Play.NewGame();
-		Animal deer = Beast("Deer");
+		Animal deer = Play.Animal("Deer");
 		Boomerang boomerang = Throw((deer.transform.position + Vector3.up * 0.75f - Camera.main.transform.position).normalized * 20f, 5f);
 		Play.Do("wait 0.1");
 		Assert.True(boomerang.trails[0].enabled);

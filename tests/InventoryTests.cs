@@ -38,19 +38,6 @@ public class InventoryTests
 		Play.Do("stick 0 0", "wait 0.1");
 	}
 
-	static Animal Animal(string name)
-	{
-		foreach (GameObject go in EngineHost.AllObjects())
-		{
-			Animal animal = go.GetComponent<Animal>();
-			if (animal != null && animal.name == name)
-			{
-				return animal;
-			}
-		}
-		return null;
-	}
-
 	static bool Green(Text text) => text.color.g == 1f && text.color.r == 0f;
 
 	#region Bag
@@ -361,7 +348,7 @@ public class InventoryTests
 	{
 		Play.NewGame();
 		Play.Give(20001, 1);
-		Animal deer = Animal("Deer");
+		Animal deer = Play.Animal("Deer");
 		deer.GetHit(1000f);
 		WalkTo(deer.transform);
 		Assert.Contains("[actionButton] Pics/Hand", Play.Do("show"));
@@ -378,7 +365,7 @@ public class InventoryTests
 		Assert.Equal(hide, Play.Count(10004));
 		Assert.DoesNotContain("[actionButton]", Play.Do("wait 0.2", "show"));
 
-		Animal wolf = Animal("Wolf");
+		Animal wolf = Play.Animal("Wolf");
 		wolf.GetHit(1000f);
 		WalkTo(wolf.transform);
 		Play.Do("click actionButton");

@@ -1,5 +1,6 @@
 // Plays the program as its start does: a fresh run of the host with its own saves file, and typed
 // commands.
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Survival;
@@ -48,6 +49,23 @@ static class Play
 
 	/// <summary>Puts count of the catalogue item id in the player's bag.</summary>
 	public static ITEM Give(int id, int count = 1) => Player.inventory.AddItemFromDB_R(id, count);
+
+	/// <summary>The live components of type T in the loaded scenes, active or not.</summary>
+	public static List<T> All<T>() where T : Component
+	{
+		var list = new List<T>();
+		foreach (GameObject go in EngineHost.AllObjects())
+		{
+			T c = go.GetComponent<T>();
+			if (c != null)
+			{
+				list.Add(c);
+			}
+		}
+		return list;
+	}
+
+	public static Animal Animal(string name) => All<Animal>().Find(a => a.name == name);
 
 	public static int Count(int id)
 	{

@@ -25,7 +25,7 @@ public class SurvivalTests
 		return Play.Do("show");
 	}
 
-	static int Animals() => EngineHost.AllObjects().Count(go => go.GetComponent<Animal>() != null);
+	static int Animals() => Play.All<Animal>().Count;
 
 	static List<string> Bag() => Play.Player.inventory.items.ConvertAll(item => item.ID + "x" + item.count);
 
