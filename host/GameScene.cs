@@ -24,7 +24,6 @@ static class GameScene
 		PlayerController player = BuildPlayer();
 
 		Building building = new GameObject("Building").AddComponent<Building>();
-		building.cam = player.fps.cameraTransform.GetComponent<Camera>();
 		building.terrainLayer = 11;
 		building.buildingsLayer = 14;
 		building.inventory = player.inventory;
@@ -290,7 +289,6 @@ static class GameScene
 		weapons.crossbowPos = Child("crossbowPos", e, new Vector3(0.1f, -0.25f, 0.5f)).transform;
 		weapons.crossbowBoltModelPos = Child("crossbowBoltModelPos", e, new Vector3(0.1f, -0.2f, 0.6f)).transform;
 		weapons.crossbowBoltShotPos = Child("crossbowBoltShotPos", e, new Vector3(0f, -0.1f, 0.8f)).transform;
-		weapons.boomerangPos = Child("boomerangPos", e, new Vector3(0.3f, -0.3f, 0.5f)).transform;
 
 		GameObject torch = Child("torch", e, new Vector3(-0.3f, -0.3f, 0.5f));
 		Torch torchScript = torch.AddComponent<Torch>();

@@ -245,7 +245,8 @@ static class Prefabs
 
 	/// <summary>
 	/// An animal on the enemies layer. The body is kinematic: the stand-in has no collision
-	/// response, and the agent moves it. The "Hitting" state lands the bite halfway through.
+	/// response, and the agent moves it. The "Hitting" state lands the bite halfway through;
+	/// "Death" ends whatever plays.
 	/// </summary>
 	public static GameObject AnimalModel(string name, AnimalCharacteristics.BehaviorType behavior, float maxHealth, float damage, float speed, AnimalAward[] awards)
 	{
@@ -273,7 +274,9 @@ static class Prefabs
 			agent.speed = speed;
 			agent.stoppingDistance = 1f;
 			go.AddComponent<ThirdPersonCharacter>();
-			go.AddComponent<Animator>().AddState("Hitting", 1f, (0.5f, "HitTarget"), (0.95f, "EndHitting"));
+			Animator animator = go.AddComponent<Animator>();
+			animator.AddState("Hitting", 1f, (0.5f, "HitTarget"), (0.95f, "EndHitting"));
+			animator.AddState("Death", 1f);
 			return go;
 		});
 	}

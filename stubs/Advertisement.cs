@@ -23,7 +23,6 @@ namespace UnityEngine.Advertisements
 
 		internal static void Clear() { ready = null; shown = 0; }
 
-		public static bool IsReady() => ready.HasValue;
 		public static bool IsReady(string placementId) => ready.HasValue;
 
 		public static void Show(string placementId) { Show(placementId, null); }

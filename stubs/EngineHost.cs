@@ -87,7 +87,6 @@ namespace UnityEngine
 				Physics.Step(Time.fixedDeltaTime);
 			}
 			Time.deltaTime = dt;
-			Time.time += dt;
 			Call("Update");
 			RunCoroutines();
 			foreach (GameObject go in objects.ToArray())
@@ -239,7 +238,6 @@ namespace UnityEngine
 			QuitRequested = false;
 			LoadedScene = null;
 			Time.timeScale = 1;
-			Time.time = 0;
 			Input.pressed.Clear();
 			Input.axes.Clear();
 			PlayerPrefs.values = null;

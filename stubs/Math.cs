@@ -281,13 +281,11 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
-		/// <summary>Both ends included.</summary>
+		/// <summary>The lower end included, the upper end excluded.</summary>
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 
 		/// <summary>The upper end is excluded; an empty range gives min.</summary>
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-
-		public static float value => (float)rng.NextDouble();
 
 		/// <summary>Host surface: a fixed seed makes a run repeatable.</summary>
 		public static void InitState(int seed) { rng = new System.Random(seed); }

@@ -29,7 +29,6 @@ namespace UnityEngine
 		public override string ToString() => name;
 
 		public static void Destroy(Object obj) { if ((object)obj != null) EngineHost.destroyQueue.Add(obj); }
-		public static void Destroy(Object obj, float t) { Destroy(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -39,8 +38,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation, null);
-		public static Object Instantiate(Object original) => Clone(original, null, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation, null);
 
 		static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
 		{
@@ -145,8 +142,6 @@ namespace UnityEngine
 			tf = rt;
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			foreach (Component c in components.ToArray())
@@ -169,7 +164,6 @@ namespace UnityEngine
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 	}
 
 	public class Behaviour : Component

@@ -259,8 +259,6 @@ namespace UnityEngine
 			Cast(ray.origin, ray.direction, 0, out hitInfo, maxDistance, layerMask);
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
 			Cast(origin, direction, 0, out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Cast(origin, direction, 0, out RaycastHit _, maxDistance, layerMask);
 
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
 			Cast(ray.origin, ray.direction, radius, out hitInfo, maxDistance, layerMask);

@@ -14,7 +14,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float time { get; internal set; }
 		public static float timeScale = 1;
 		public static float fixedDeltaTime = 0.02f;
 	}

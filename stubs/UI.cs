@@ -18,7 +18,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
@@ -29,7 +28,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
 	}
@@ -90,7 +88,6 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour
 	{
-		public bool interactable = true;
 	}
 
 	public class Button : Selectable

@@ -91,14 +91,20 @@ public class CombatTests
 		Assert.InRange(got, 1, 3);
 		Assert.Equal(12 - got, stone.stoneCount);
 		Assert.Equal(0, stone.state);
-		// Eight of twelve left is the second of three stages: a lower model.
+		// Of twelve in three models, nine left is the second stage and eight the third: lower models.
 		stone.durability = 1f;
-		stone.stoneCount = 8;
+		stone.stoneCount = 9;
 		Play.Player.HitTarget();
 		Play.Do("wait 0.1");
 		Assert.Equal(1, stone.state);
 		Assert.Equal(1.8f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
 		Assert.Contains("text: \"Boulder\"", Play.Do("show"));
+		stone.durability = 1f;
+		stone.stoneCount = 8;
+		Play.Player.HitTarget();
+		Play.Do("wait 0.1");
+		Assert.Equal(2, stone.state);
+		Assert.Equal(1.6f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
 		stone.durability = 1f;
 		stone.stoneCount = 4;
 		int before = Play.Count(10001);
@@ -240,6 +246,19 @@ public class CombatTests
 		screen = Play.Do("click actionButton", "show");
 		Assert.Contains("name: \"Wolf\"", screen);
 		Assert.Contains("_Items/Pics/Hide", screen);
+	}
+
+	[Fact]
+	public void WolfKilledWhileBitingBitesNoMore()
+	{
+		Play.NewGame();
+		Animal wolf = Play.Animal("Wolf");
+		wolf.transform.position = Play.Player.transform.position + Vector3.forward * 1.2f;
+		wolf.Attack(Play.Player.transform);
+		Play.Do("wait 0.1");
+		wolf.GetHit(1000f);
+		Play.Do("wait 1");
+		Assert.Equal(100f, Play.Player.Health);
 	}
 
 	[Fact]

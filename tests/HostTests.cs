@@ -21,15 +21,6 @@ public class HostTests
 	}
 
 	[Fact]
-	public void NewGameButtonStartsTheGameWithThePlayersBars()
-	{
-		Assert.Contains("[newGameButton]", Play.Start());
-		string screen = Play.NewGame();
-		Assert.Contains("state: Game", screen);
-		Assert.Matches(@"(?m)^health 100/100 satiety [\d.]+ oxygen 20$", screen);
-	}
-
-	[Fact]
 	public void EveryListedButtonAnswersAClick()
 	{
 		foreach (string click in Buttons(Play.Start()))

@@ -192,16 +192,8 @@ public class MenuTests
 	/// <summary>A new run whose banner server is at url.</summary>
 	static string RunWithBanners(string url)
 	{
-		Environment.SetEnvironmentVariable("BANNER_SERVER_URL", url);
-		try
-		{
-			Play.Start();
-			return Play.Do("wait 0.2", "show");
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("BANNER_SERVER_URL", null);
-		}
+		Play.Start(bannerServerUrl: url);
+		return Play.Do("wait 0.2", "show");
 	}
 
 	[Fact]

@@ -12,9 +12,10 @@ static class Play
 
 	/// <summary>
 	/// A new run on the main menu; keepPrefs keeps the saves and settings of the last run. The
-	/// sound settings are read again from the saves file, as a new process reads them.
+	/// sound settings are read again from the saves file, as a new process reads them. The banner
+	/// server is where nothing answers unless bannerServerUrl names one.
 	/// </summary>
-	public static string Start(bool keepPrefs = false)
+	public static string Start(bool keepPrefs = false, string bannerServerUrl = "http://127.0.0.1:1/banners/")
 	{
 		typeof(Sounds).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		if (!keepPrefs)
@@ -22,6 +23,7 @@ static class Play
 			File.Delete(PrefsFile);
 		}
 		System.Environment.SetEnvironmentVariable("PLAYER_PREFS_FILE", PrefsFile);
+		System.Environment.SetEnvironmentVariable("BANNER_SERVER_URL", bannerServerUrl);
 		UnityEngine.Random.InitState(7);
 		GameHost.Start();
 		return GameHost.Execute("show");

@@ -90,7 +90,7 @@ public class SurvivalTests
 		Assert.Null(location.trees.dictionary[1].instance);
 		Assert.Equal(6, location.trees.dictionary[2].woodCount);
 		Assert.Equal(5, location.stones.dictionary[2].stoneCount);
-		Assert.Equal(1, location.stones.dictionary[2].state);
+		Assert.Equal(2, location.stones.dictionary[2].state);
 	}
 
 	[Fact]

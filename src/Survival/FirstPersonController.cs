@@ -65,8 +65,8 @@ namespace Survival
 			RaycastHit hit;
 			float reach = grounded ? stepDown : 0f;
 			if (verticalSpeed <= 0f &&
-			    Physics.Raycast(position + new Vector3(0f, rayHeight, 0f), new Vector3(0f, -1f, 0f), out hit, rayHeight + stepDown, groundMask) &&
-			    hit.point.y >= position.y - reach)
+				Physics.Raycast(position + new Vector3(0f, rayHeight, 0f), new Vector3(0f, -1f, 0f), out hit, rayHeight + stepDown, groundMask) &&
+				hit.point.y >= position.y - reach)
 			{
 				position.y = hit.point.y;
 				verticalSpeed = 0f;
