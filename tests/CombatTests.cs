@@ -85,31 +85,29 @@ public class CombatTests
 		Play.NewGame();
 		Stones.StoneInstance stone = Location.stones.dictionary[1];
 		Stand(stoneAt - new Vector3(0f, 0f, 2.5f), stoneAt + Vector3.up);
-		stone.durability = 1f;
-		Play.Player.HitTarget();
+		// One felling blow with this many left.
+		void Mine(int left)
+		{
+			stone.durability = 1f;
+			stone.stoneCount = left;
+			Play.Player.HitTarget();
+			Play.Do("wait 0.1");
+		}
+		Mine(12);
 		int got = Play.Count(10001);
 		Assert.InRange(got, 1, 3);
 		Assert.Equal(12 - got, stone.stoneCount);
 		Assert.Equal(0, stone.state);
 		// Of twelve in three models, nine left is the second stage and eight the third: lower models.
-		stone.durability = 1f;
-		stone.stoneCount = 9;
-		Play.Player.HitTarget();
-		Play.Do("wait 0.1");
+		Mine(9);
 		Assert.Equal(1, stone.state);
 		Assert.Equal(1.8f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
 		Assert.Contains("text: \"Boulder\"", Play.Do("show"));
-		stone.durability = 1f;
-		stone.stoneCount = 8;
-		Play.Player.HitTarget();
-		Play.Do("wait 0.1");
+		Mine(8);
 		Assert.Equal(2, stone.state);
 		Assert.Equal(1.6f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
-		stone.durability = 1f;
-		stone.stoneCount = 4;
 		int before = Play.Count(10001);
-		Play.Player.HitTarget();
-		Play.Do("wait 0.1");
+		Mine(4);
 		Assert.Equal(before + 4, Play.Count(10001));
 		Assert.True(stone.destroyed);
 		Assert.Null(At("Stone_", stoneAt));
