@@ -36,17 +36,16 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keep = true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation, null);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation);
 
-		static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = Cloner.CloneHierarchy(source, map);
 			copy.name = source.name + "(Clone)";
-			if (parent != null) copy.transform.SetParent(parent, false);
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			EngineHost.AwakeTree(copy);
@@ -184,7 +183,6 @@ namespace UnityEngine
 			MethodInfo m = Messages.Find(GetType(), methodName);
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
-
 	}
 
 	public class YieldInstruction { }
