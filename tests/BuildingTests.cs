@@ -14,8 +14,9 @@ public class BuildingTests
 	static string StartPlacing(int id, int count = 1)
 	{
 		Play.Give(id, count);
-		int cell = Play.Player.inventory.items.FindIndex(item => item.ID == id);
-		return Play.Do("click bagButton", "click BagCell " + cell, "click buildButton", "show");
+		Play.Do("click bagButton");
+		Play.Select(id);
+		return Play.Do("click buildButton", "show");
 	}
 
 	/// <summary>Turns the view, gives placing a physics step and returns the preview's line of the screen.</summary>

@@ -16,8 +16,8 @@ public class CombatTests
 	static void Equip(int id)
 	{
 		Play.Do("click bagButton");
-		int k = Play.Player.inventory.items.FindIndex(i => i.ID == id);
-		Play.Do("click BagCell " + k, "click equipButton", "click closeBagButton");
+		Play.Select(id);
+		Play.Do("click equipButton", "click closeBagButton");
 	}
 
 	/// <summary>Stands the player at a point, looking level at another.</summary>

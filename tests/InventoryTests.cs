@@ -13,15 +13,9 @@ public class InventoryTests
 
 	static CHARACTER_UI UI => Game.Instance.characterUI;
 
-	/// <summary>Clicks the open bag's cell of the item id (the bag lists its items in order).</summary>
-	static string Select(int id)
-	{
-		return Play.Do("click BagCell(Clone) " + Play.Player.inventory.items.FindIndex(i => i.ID == id), "show");
-	}
-
 	static void Equip(int id)
 	{
-		Select(id);
+		Play.Select(id);
 		Play.Do("click equipButton");
 	}
 
@@ -55,7 +49,7 @@ public class InventoryTests
 		Assert.Contains("[BagCell(Clone)] _Items/Pics/RawMeat x2", bag);
 		Assert.Matches(@"(?m)^\[BagCell\(Clone\)\] _Items/Pics/Stone$", bag);
 
-		string meat = Select(20001);
+		string meat = Play.Select(20001);
 		Assert.Equal("_Items/Pics/RawMeat", UI.bag.itemImage.sprite.name);
 		Assert.Contains("itemHP: \"2\"", meat);
 		Assert.Contains("itemSP: \"10\"", meat);
@@ -67,7 +61,7 @@ public class InventoryTests
 		Assert.DoesNotContain("RawMeat", Play.Do("click eatingButton", "show"));
 		Assert.Equal(0, Play.Count(20001));
 
-		Select(10001);
+		Play.Select(10001);
 		Assert.Contains("message: \"Do you want to remove it?\"", Play.Do("click deleteButton", "show"));
 		Play.Do("click cancelButton");
 		Assert.Equal(1, Play.Count(10001));
@@ -85,21 +79,21 @@ public class InventoryTests
 		Play.Give(60007);
 		Play.Give(100001);
 		Play.Do("click bagButton");
-		string axe = Select(30201);
+		string axe = Play.Select(30201);
 		Assert.Contains("itemDamage: \"12\"", axe);
 		Assert.Contains("itemDurability: \"150 / 150\"", axe);
 		Assert.DoesNotContain("itemHP", axe);
-		string arrow = Select(40001);
+		string arrow = Play.Select(40001);
 		Assert.Contains("itemDamage: \"10\"", arrow);
 		Assert.DoesNotContain("itemDurability", arrow);
 		Assert.Contains("[equipButton]", arrow);
-		string shirt = Select(50003);
+		string shirt = Play.Select(50003);
 		Assert.Contains("itemArmour: \"5\"", shirt);
 		Assert.DoesNotContain("itemDamage", shirt);
-		string bonfire = Select(60007);
+		string bonfire = Play.Select(60007);
 		Assert.Contains("[buildButton]", bonfire);
 		Assert.DoesNotContain("[equipButton]", bonfire);
-		string torch = Select(100001);
+		string torch = Play.Select(100001);
 		Assert.Contains("itemTime: \"100%\"", torch);
 		Assert.Contains("[equipButton]", torch);
 		Assert.Contains("[deleteButton]", torch);
@@ -330,7 +324,7 @@ public class InventoryTests
 		Play.Give(60007);
 		Play.Give(20001, 2);
 		Play.Do("click bagButton");
-		Select(60007);
+		Play.Select(60007);
 		Play.Do("click buildButton", "look 0 -30", "wait 0.5", "click buildButton");
 		Assert.Contains("[actionButton] _Items/Pics/Bonfire", Play.Do("wait 0.5", "show"));
 		string recipes = Play.Do("click actionButton", "show");

@@ -52,6 +52,9 @@ static class Play
 	/// <summary>Puts count of the catalogue item id in the player's bag.</summary>
 	public static ITEM Give(int id, int count = 1) => Player.inventory.AddItemFromDB_R(id, count);
 
+	/// <summary>Clicks the open bag's cell of the item id (the bag lists its items in order) and shows the screen.</summary>
+	public static string Select(int id) => Do("click BagCell(Clone) " + Player.inventory.items.FindIndex(i => i.ID == id), "show");
+
 	/// <summary>The live components of type T in the loaded scenes, active or not.</summary>
 	public static List<T> All<T>() where T : Component
 	{
