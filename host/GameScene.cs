@@ -397,7 +397,7 @@ static class GameScene
 			new Stones.StonesInput
 			{
 				name = "Boulder",
-				maxStoneCount = 12,
+				maxStoneCount = 15,
 				durability = 10,
 				shadowDistance = 30,
 				models = new GameObject[] { Prefabs.StoneModel(0), Prefabs.StoneModel(1), Prefabs.StoneModel(2) },

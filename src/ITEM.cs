@@ -75,6 +75,6 @@ public class ITEM : IComparable<ITEM>, IEquatable<ITEM>
     /// </summary>
     public virtual ITEM Clone()
     {
-        return new ITEM { ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type };
+        return new ITEM { ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count };
     }
 }

@@ -202,7 +202,7 @@ public class ITEMS_DB {
 				other[i].name = otherList[i].Attributes["name"].InnerText;
 				other[i].picture = "_Items/Pics/" + otherList[i].Attributes["picture"].InnerText;
 				other[i].type = ITEM.ITEM_TYPE.Other;
-				((ITEM_TORCH)other[i]).time = ((ITEM_TORCH)other[i]).maxTime = float.Parse(otherList[i].SelectSingleNode("time").InnerText);
+				((ITEM_TORCH)other[i]).time = ((ITEM_TORCH)other[i]).maxTime = float.Parse(otherList[i].SelectSingleNode("time").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			} else {
 				other[i] = new ITEM();
 				other[i].ID = ID;

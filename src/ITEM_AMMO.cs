@@ -16,7 +16,7 @@ public class ITEM_AMMO : ITEM
     {
         return new ITEM_AMMO
         {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, aType = this.aType,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count, aType = this.aType,
             damage = this.damage, model = this.model
         };
     }

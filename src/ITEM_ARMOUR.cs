@@ -17,7 +17,7 @@ public class ITEM_ARMOUR : ITEM
     public override ITEM Clone()
     {
         return new ITEM_ARMOUR {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, armType = this.armType,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count, armType = this.armType,
             maxDurability = this.maxDurability, durability = this.durability, armour = this.armour, broken = this.broken
         };
     }

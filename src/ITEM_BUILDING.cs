@@ -16,7 +16,7 @@ public class ITEM_BUILDING : ITEM
     {
         return new ITEM_BUILDING
         {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, bType = this.bType,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count, bType = this.bType,
             model = this.model, hlModel = this.hlModel
         };
     }

@@ -14,7 +14,7 @@ public class ITEM_FOOD : ITEM
     public override ITEM Clone()
     {
         return new ITEM_FOOD {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count,
             HP = this.HP, SP = this.SP
         };
     }

@@ -15,7 +15,7 @@ public class ITEM_TORCH : ITEM
     {
         return new ITEM_TORCH
         {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, maxTime = this.maxTime,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count, maxTime = this.maxTime,
             time = this.time
         };
     }

@@ -21,7 +21,7 @@ public class ITEM_WEAPON : ITEM
     public override ITEM Clone()
     {
         return new ITEM_WEAPON {
-            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, wType = this.wType,
+            ID = this.ID, num = this.num, name = this.name, picture = this.picture, type = this.type, count = this.count, wType = this.wType,
             maxDurability = this.maxDurability, durability = this.durability, damage = this.damage, treeDamage = this.treeDamage, stoneDamage = this.stoneDamage,
             model = this.model, broken = this.broken
         };

@@ -92,14 +92,14 @@ public class UISounds : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An instance placed in a scene registers itself, but Init runs only in LoadInstance, so such
-	/// an instance has no dictionary.
+	/// An instance placed in a scene registers itself and builds its dictionary.
 	/// </summary>
 	void Awake()
 	{
 		if (Instance == null)
 		{
 			Instance = this;
+			Init();
 			DontDestroyOnLoad(gameObject);
 		}
 	}

@@ -43,6 +43,8 @@ public class gBanner : MonoBehaviour {
 		WWW wwwLinkId = new WWW(bannerServerURL + "link/" + bannerId.ToString() + ".txt");
 		
 		yield return wwwLinkId;
+		if (!string.IsNullOrEmpty (wwwLinkId.error))
+			yield break;
 		
 		bannerAppURL = wwwLinkId.text;
 		
@@ -51,9 +53,11 @@ public class gBanner : MonoBehaviour {
 		WWW www = new WWW(bannerServerURL + "img/" + bannerId.ToString() + ".png");
 		
 		yield return www;
+		if (!string.IsNullOrEmpty (www.error))
+			yield break;
 		
-		// The pivot is given in pixels here, but Sprite.Create expects a normalized pivot.
-		uiBannerImg.sprite = Sprite.Create(www.texture, new Rect(0,0,www.texture.width,www.texture.height), new Vector2(www.texture.width /2 ,www.texture.height /2));
+		// The pivot is normalized, as Sprite.Create expects: the image's centre.
+		uiBannerImg.sprite = Sprite.Create(www.texture, new Rect(0,0,www.texture.width,www.texture.height), new Vector2(0.5f, 0.5f));
 		
 		canvasBanner.enabled = true;
 		Debug.LogError ("END BANNER");

@@ -98,12 +98,12 @@ public class CombatTests
 		Assert.InRange(got, 1, 3);
 		Assert.Equal(12 - got, stone.stoneCount);
 		Assert.Equal(0, stone.state);
-		// Of twelve in three models, nine left is the second stage and eight the third: lower models.
-		Mine(9);
+		// Of fifteen in three models, ten left is the second stage and five the third: lower models.
+		Mine(10);
 		Assert.Equal(1, stone.state);
 		Assert.Equal(1.8f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
 		Assert.Contains("text: \"Boulder\"", Play.Do("show"));
-		Mine(8);
+		Mine(5);
 		Assert.Equal(2, stone.state);
 		Assert.Equal(1.6f, At("Stone_", stoneAt).GetComponent<BoxCollider>().size.y, 3);
 		int before = Play.Count(10001);

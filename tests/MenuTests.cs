@@ -222,13 +222,14 @@ public class MenuTests
 		try
 		{
 			var screens = new List<string> { RunWithBanners("http://127.0.0.1:" + FileServer.FreePort() + "/banners/") };
-			foreach (string digits in new[] { "", "ab" })
+			// No digit, or banner 7 whose link the server does not have.
+			foreach (string digits in new[] { "", "ab", "7" })
 			{
 				File.WriteAllText(config, digits);
 				using (var server = new FileServer(root))
 				{
 					screens.Add(RunWithBanners(server.Url + "banners/"));
-					Assert.Equal(new[] { "/banners/config/com.example.game.txt" }, server.Asked);
+					Assert.Equal(digits == "7" ? new[] { "/banners/config/com.example.game.txt", "/banners/link/7.txt" } : new[] { "/banners/config/com.example.game.txt" }, server.Asked);
 				}
 			}
 			foreach (string screen in screens)

@@ -91,6 +91,14 @@ public class SurvivalTests
 		Assert.Equal(6, location.trees.dictionary[2].woodCount);
 		Assert.Equal(5, location.stones.dictionary[2].stoneCount);
 		Assert.Equal(2, location.stones.dictionary[2].state);
+
+		// A right-hand item that is no longer in the database leaves the hand empty; the rest loads.
+		PlayerPrefs.SetString("Save0", xml.Replace("<RightHand><Item id=\"30202\"", "<RightHand><Item id=\"1\""));
+		Play.Start(keepPrefs: true);
+		Play.Do("click continueButton", "click loadButton0");
+		Assert.Contains("state: Game", WaitForPlay());
+		Assert.Null(Play.Player.weapons.RightHand);
+		Assert.Equal(50001, Play.Player.weapons.Feet.ID);
 	}
 
 	[Fact]
@@ -268,7 +276,7 @@ public class SurvivalTests
 		Assert.True(location.trees.dictionary[1].destroyed);
 		Assert.Equal(8, location.trees.dictionary[2].woodCount);
 		Assert.Equal(10, location.trees.dictionary[3].woodCount);
-		Assert.All(location.stones.dictionary.Values, stone => Assert.Equal(12, stone.stoneCount));
+		Assert.All(location.stones.dictionary.Values, stone => Assert.Equal(15, stone.stoneCount));
 	}
 
 	[Fact]

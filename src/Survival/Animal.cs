@@ -52,6 +52,7 @@ namespace Survival
         public int containerLayer;
         public SkinnedMeshRenderer skin;
         public bool needHide;
+        public bool deathCounted;
 
         public bool IsDead
         {
@@ -205,9 +206,9 @@ namespace Survival
                         // arrival.
                         dist = Mathf.Sqrt((transform.position.x - walkTargetPos.x) * (transform.position.x - walkTargetPos.x) + (transform.position.z - walkTargetPos.z) * (transform.position.z - walkTargetPos.z));
 
-                        // Both conditions are required, so the animal keeps walking until its
-                        // timer expires and it is near the target.
-                        if (waitWalkTimer < 0 && dist < attackDistanceMin)
+                        // The animal waits again once its timer expires or it is near the target,
+                        // so an unreachable target does not keep it walking.
+                        if (waitWalkTimer < 0 || dist < attackDistanceMin)
                         {
                             Wait();
                         }
@@ -301,9 +302,8 @@ namespace Survival
 
                             waitWalkTimer -= Time.fixedDeltaTime;
 
-                            // This is a squared distance, unlike the Walk branch, and it is
-                            // compared against an unsquared threshold.
-                            dist = (transform.position.x - walkTargetPos.x) * (transform.position.x - walkTargetPos.x) + (transform.position.z - walkTargetPos.z) * (transform.position.z - walkTargetPos.z);
+                            // Horizontal distance, as in the Walk branch.
+                            dist = Mathf.Sqrt((transform.position.x - walkTargetPos.x) * (transform.position.x - walkTargetPos.x) + (transform.position.z - walkTargetPos.z) * (transform.position.z - walkTargetPos.z));
 
                             if (waitWalkTimer < 0 || dist < attackDistanceMin)
                             {

@@ -129,12 +129,13 @@ namespace Survival
                         if (iterator.animalInstances[position].animal.IsDead)
                         {
                             // Сохраняем животное в качестве мёртвого на несколько секунд и запускаем таймер появления если таймер не активен
-                            if (!iterator.animalInstances[position].parametrs.isDead)
+                            if (!iterator.animalInstances[position].animal.deathCounted)
                             {
+                                iterator.animalInstances[position].animal.deathCounted = true;
                                 iterator.animalInstances[position].parametrs.isDead = true;
                                 // The timers are set once on the first pass that sees the death,
-                                // because the isDead flag stops later passes from resetting them
-                                // while FixedUpdate counts them down.
+                                // because the corpse's deathCounted flag stops later passes from
+                                // resetting them, even after FixedUpdate has cleared isDead.
                                 iterator.animalInstances[position].parametrs.deathTimer = iterator.removeTime;
                                 iterator.animalInstances[position].parametrs.respawnTimer = iterator.spawnTime;
 

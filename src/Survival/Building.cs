@@ -332,7 +332,7 @@ namespace Survival
 				if (go != null) {
 			
 					Vector3 localPoint = go.transform.InverseTransformPoint (hit.point);
-					if (localPoint.y < -0.8f && localPoint.y > 0.2f)
+					if (localPoint.y < -0.8f || localPoint.y > 0.2f)
 						return false;
 					int localSide = Buildings.FloorSideOfLocalPoint (localPoint);
 
@@ -639,7 +639,7 @@ namespace Survival
 				if (go != null) {
 
 					Vector3 localPoint = go.transform.InverseTransformPoint (hit.point);
-					if (localPoint.y < -0.6f && localPoint.y > 0.2f) 
+					if (localPoint.y < -0.6f || localPoint.y > 0.2f) 
 						return false;			
 					int localSide = Buildings.GardenSideOfLocalPoint (localPoint);
 
@@ -821,6 +821,7 @@ namespace Survival
 							doors.Remove (building.transform.parent);
 							Destroy (building.transform.parent.gameObject);
 						} else {
+							doors.Remove (building.transform);
 							Destroy (building);
 						}
 					}
@@ -838,7 +839,7 @@ namespace Survival
 		{
 			floors.Remove (building.transform);
 			// Removing a floor also removes, recursively through DestroyBuilding, every structure
-			// whose origin lies within 1.5 of its centre horizontally and less than 5 above it.
+			// whose origin lies within 1.5 of its centre horizontally, from 1.5 below to 5 above it.
 			// Walls, roofs and further floors standing on it go with it.
 			Collider[] col = Physics.OverlapSphere (building.transform.position, 6f, 1 << buildingsLayer);
 
@@ -846,7 +847,7 @@ namespace Survival
 				if (c.gameObject == building)
 					continue;
 				Vector3 localpoint = building.transform.InverseTransformPoint (c.transform.position);
-				bool isInGround = Mathf.Abs(localpoint.x) < 1.5f && Mathf.Abs(localpoint.z) < 1.5f && localpoint.y < 5f && localpoint.z > -1.5f;
+				bool isInGround = Mathf.Abs(localpoint.x) < 1.5f && Mathf.Abs(localpoint.z) < 1.5f && localpoint.y < 5f && localpoint.y > -1.5f;
 				if (isInGround) {
 					DestroyBuilding (c.gameObject);
 				}

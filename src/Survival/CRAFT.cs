@@ -72,9 +72,9 @@ namespace Survival
 									}
 
 								items[i].count=int.Parse(xmlItems[i].SelectSingleNode("Count").InnerText);
-								// float.Parse uses the current culture, so the decimal separator
-								// in Time must match it.
-								items[i].time=float.Parse(xmlItems[i].SelectSingleNode("Time").InnerText);
+								// Time is read with a point as the decimal separator, whatever the
+								// culture.
+								items[i].time=float.Parse(xmlItems[i].SelectSingleNode("Time").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
 								XmlNodeList ingredients= xmlItems[i].SelectNodes("Ingredient");
 									items[i].ingredients=new CraftingIngredient[ingredients.Count];

@@ -63,7 +63,7 @@ namespace Survival
 					ITEM newItem = item.Clone ();
 					newItem.count = 1;
 					items.Add (newItem);
-					return newItem;
+					if (i == _count - 1) return newItem;
 				}
 			} else {
 				bool isItemDuplicate = false;

@@ -809,7 +809,7 @@ namespace Survival
 
         public void CancelCraft()
         {
-            fps.locked = true;
+            fps.locked = false;
             mode = PlayerMode.Common;
 
             Game.Instance.gameUI.processUI.SetActive(false);
@@ -1033,13 +1033,13 @@ namespace Survival
 
                                 int state = 0;
                                 // This picks the model stage from the remaining stone. range is an
-                                // integer quotient of the current count. The loop takes the first
+                                // integer quotient of the maximum count. The loop takes the first
                                 // stage i where stoneCount > maxStoneCount - (i+1)*range, or the
                                 // last stage if none matches. For example, with a max of 20, a
-                                // count of 12 and 4 models, range is 3. Stage 0 tests 12 > 17 and
-                                // stage 1 tests 12 >14, both false; stage 2 tests 12 > 11, true,
-                                // so the stage is 2.
-                                int range = stone.instance.stoneCount / stone.instance.models.Length;
+                                // count of 12 and 4 models, range is 5. Stage 0 tests 12 > 15,
+                                // false; stage 1 tests 12 > 10, true,
+                                // so the stage is 1.
+                                int range = stone.instance.maxStoneCount / stone.instance.models.Length;
 
                                 for (int i = 0; i < stone.instance.models.Length; i++)
                                 {

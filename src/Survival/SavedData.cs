@@ -361,7 +361,7 @@ namespace Survival{
 					// LeftHand element, if present, then overrides it.
 					player.weapons.RightHand = LoadItemData(rightHand[0]);
 
-					if(player.weapons.RightHand.type == ITEM.ITEM_TYPE.Weapon){
+					if(player.weapons.RightHand != null && player.weapons.RightHand.type == ITEM.ITEM_TYPE.Weapon){
 						ITEM_WEAPON wp = (ITEM_WEAPON)player.weapons.RightHand;
 						// These weapon types take both hands, so the same item is placed in the
 						// left hand too.
@@ -543,12 +543,12 @@ namespace Survival{
 								int _state = 0;
 								// Picks the first model stage i whose threshold max -
 								// (i+1)*eachCount is below the current count. For example, with
-								// max 9, count 5 and 3 models, eachCount is 1: at i=0 the
-								// threshold is 8 and at i=1 it is 7, and 5 is above neither; at
-								// i=2 the threshold is 6, 5 is still not above it, so the loop
-								// ends with state 2. If no stage matches, state ends on the last
+								// max 9, count 5 and 3 models, eachCount is 3: at i=0 the
+								// threshold is 6 and 5 is not above it; at i=1 it is 3, 5 is
+								// above it, so the loop ends with state 1, as mining gives. If no
+								// stage matches, state ends on the last
 								// model.
-								int eachCount = stoneInst.stoneCount/stoneInst.models.Length;
+								int eachCount = stoneInst.maxStoneCount/stoneInst.models.Length;
 								for (int i = 0; i < stoneInst.models.Length; i++) {
 									_state = i;
 									if(stoneInst.stoneCount > stoneInst.maxStoneCount - (i+1)*eachCount){
