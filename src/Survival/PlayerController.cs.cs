@@ -33,7 +33,7 @@ namespace Survival
             {
                 // The difference is taken before clamping, so the red flash below reacts only to a
                 // real loss of health, never to healing.
-                float health = value - _health;
+                float healthChange = value - _health;
 
                 if (value <= 0)
                 {
@@ -53,13 +53,13 @@ namespace Survival
                 Game.Instance.gameUI.healthBarHighlight.SetActive(relativeHeath < 0.3f);
                 Game.Instance.gameUI.healthBarTweener.Enabled = relativeHeath < 0.3f;
 
-                if (health < 0)
+                if (healthChange < 0)
                 {
                     // A damage flash raises the overlay alpha by five times the lost fraction of
                     // maxHealth. For example, a 10-point hit with maxHealth 100 adds 0.5. The
                     // floor is 0.5 minus the health fraction, so at 20% health the overlay never
                     // fades below 0.3. The top is 1.
-                    redRectAlpha = Mathf.Clamp(redRectAlpha - (health / maxHealth) * 5f, Mathf.Max(0f, 0.5f - relativeHeath), 1f);
+                    redRectAlpha = Mathf.Clamp(redRectAlpha - (healthChange / maxHealth) * 5f, Mathf.Max(0f, 0.5f - relativeHeath), 1f);
                     Game.Instance.gameUI.redRect.color = new Color(1f, 1f, 1f, redRectAlpha);
                 }
             }
@@ -133,8 +133,8 @@ namespace Survival
                     }
                 }
                 // Normalised to 0..1 for the fill. For example, 10 gives 0.5.
-                float currentOxygen = _oxygen / 20f;
-                Game.Instance.gameUI.oxygenBar.fillAmount = currentOxygen;
+                float relativeOxygen = _oxygen / 20f;
+                Game.Instance.gameUI.oxygenBar.fillAmount = relativeOxygen;
             }
         }
 
@@ -505,8 +505,8 @@ namespace Survival
                             // This is the growth fraction shown on the label: timer over
                             // growthTime. For example, a timer of 30 with a growth time of 120
                             // shows 0.25. Harvesting is offered only once IsEnd holds.
-                            float secondPerStep = garden.timer / garden.growthTime;
-                            Game.Instance.gameUI.objectLabel.SetBuilding(secondPerStep, sphereHit.collider.gameObject.tag.ToUpper());
+                            float growthFraction = garden.timer / garden.growthTime;
+                            Game.Instance.gameUI.objectLabel.SetBuilding(growthFraction, sphereHit.collider.gameObject.tag.ToUpper());
                             if (garden.IsEnd)
                             {
                                 if (!Game.Instance.gameUI.actionButton.gameObject.activeSelf)
@@ -663,24 +663,24 @@ namespace Survival
         {
             if (skipCraft)
             {
-                // cc counts the units still owed, including the one in progress. That unit's
-                // ingredients were already taken, so only cc-1 more sets are deducted. For
-                // example, with a count of 5 and 1 unit made, cc is 4: 3 sets are deducted and 4 ×
+                // remaining counts the units still owed, including the one in progress. That unit's
+                // ingredients were already taken, so only remaining-1 more sets are deducted. For
+                // example, with a count of 5 and 1 unit made, remaining is 4: 3 sets are deducted and 4 ×
                 // item count is added. If an ingredient is missing from the inventory, crafting is
                 // cancelled and nothing is added.
-                int cc = craftingItemCount - craftingItemNum;
-                if (cc > 1)
+                int remaining = craftingItemCount - craftingItemNum;
+                if (remaining > 1)
                 {
                     foreach (CraftingIngredient ing in craftingItem.ingredients)
                     {
-                        bool flag1 = false;
+                        bool found = false;
                         foreach (ITEM it in inventory.items)
                         {
                             if (it.ID == ing.itemInBD.item.ID)
                             {
-                                flag1 = true;
-                                it.count -= ing.count * (cc - 1);
-                                InventoryMessageLine.AddMessage(ing.itemInBD.sprite, -ing.count * (cc - 1));
+                                found = true;
+                                it.count -= ing.count * (remaining - 1);
+                                InventoryMessageLine.AddMessage(ing.itemInBD.sprite, -ing.count * (remaining - 1));
                                 if (it.count < 1)
                                 {
                                     inventory.items.Remove(it);
@@ -688,15 +688,15 @@ namespace Survival
                                 break;
                             }
                         }
-                        if (!flag1)
+                        if (!found)
                         {
                             CancelCraft();
                             return;
                         }
                     }
                 }
-                inventory.AddItemFromDB(craftingItem.itemInBD.item, craftingItem.count * cc);
-                InventoryMessageLine.AddMessage(craftingItem.itemInBD.sprite, craftingItem.count * cc);
+                inventory.AddItemFromDB(craftingItem.itemInBD.item, craftingItem.count * remaining);
+                InventoryMessageLine.AddMessage(craftingItem.itemInBD.sprite, craftingItem.count * remaining);
                 skipCraft = false;
                 CancelCraft();
             }
@@ -722,12 +722,12 @@ namespace Survival
                 {
                     foreach(CraftingIngredient ing in craftingItem.ingredients)
                     {
-                        bool flag1 = false;
+                        bool found = false;
                         foreach (ITEM it in inventory.items)
                         {
                             if (it.ID == ing.itemInBD.item.ID)
                             {
-                                flag1 = true;
+                                found = true;
                                 it.count -= ing.count;
                                 InventoryMessageLine.AddMessage(ing.itemInBD.sprite, -ing.count);
                                 if (it.count < 1)
@@ -737,7 +737,7 @@ namespace Survival
                                 break;
                             }
                         }
-                        if (!flag1)
+                        if (!found)
                         {
                             CancelCraft();
                             return;
@@ -777,12 +777,12 @@ namespace Survival
             // count drops below 1 is removed, and break leaves the loop right after that removal.
             foreach (CraftingIngredient ing in craftingItem.ingredients)
             {
-                bool flag1 = false;
+                bool found = false;
                 foreach (ITEM it in inventory.items)
                 {
                     if (it.ID == ing.itemInBD.item.ID)
                     {
-                        flag1 = true;
+                        found = true;
                         it.count -= ing.count;
                         InventoryMessageLine.AddMessage(ing.itemInBD.sprite, -ing.count);
                         if (it.count < 1)
@@ -792,7 +792,7 @@ namespace Survival
                         break;
                     }
                 }
-                if (!flag1)
+                if (!found)
                 {
                     CancelCraft();
                     return;
@@ -905,8 +905,8 @@ namespace Survival
                     
                     // Harvest adds one item of a fixed database ID per use and announces it in the
                     // message line.
-                    ITEM _item2 = inventory.AddItemFromDB_R(20004, 1);
-                    InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[_item2.num].sprite, 1);
+                    ITEM harvestedItem = inventory.AddItemFromDB_R(20004, 1);
+                    InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[harvestedItem.num].sprite, 1);
                     garden.Type = garden.Type;
                 }
             }
@@ -919,10 +919,10 @@ namespace Survival
             {
                 if (currentBuilding.transform.parent != null)
                 {
-                    Door park = currentBuilding.transform.parent.GetComponent<Door>();
-                    if (park != null)
+                    Door door = currentBuilding.transform.parent.GetComponent<Door>();
+                    if (door != null)
                     {
-                        park.UseDoor(transform.position);
+                        door.UseDoor(transform.position);
                     }
                 }
             }
@@ -997,10 +997,10 @@ namespace Survival
                             tree.instance.woodCount -= count;
 
                             // Each yield adds the same count of both database items.
-                            ITEM _item1 = inventory.AddItemFromDB_R(10002, count);
-                            ITEM _item2 = inventory.AddItemFromDB_R(10003, count);
-                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[_item1.num].sprite, count);
-                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[_item2.num].sprite, count);
+                            ITEM firstItem = inventory.AddItemFromDB_R(10002, count);
+                            ITEM secondItem = inventory.AddItemFromDB_R(10003, count);
+                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[firstItem.num].sprite, count);
+                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[secondItem.num].sprite, count);
                             UISounds.PlaySound("food");
                         }
                         UISounds.PlaySoundWithAudioSource("tree");
@@ -1057,7 +1057,7 @@ namespace Survival
                                     // pose under the same parent, and the old object is destroyed.
                                     // A fresh Stone component points at the same shared instance
                                     // data, so durability and counts carry over.
-                                    stone.instance.instance = (GameObject)Instantiate(stone.instance.models[stone.instance.state], stone.instance.position, stone.instance.rotation);
+                                    stone.instance.instance = Instantiate(stone.instance.models[stone.instance.state], stone.instance.position, stone.instance.rotation);
                                     stone.instance.instance.transform.parent = sphereHit.collider.gameObject.transform.parent;
 
                                     Destroy(sphereHit.collider.gameObject);
@@ -1065,8 +1065,8 @@ namespace Survival
                                     stone.instance.instance.name = stone.instance.id.ToString();
                                     stone.instance.instance.name = "Stone_";
                                     stone.instance.renderer = stone.instance.instance.GetComponent<Renderer>();
-                                    Stone st = stone.instance.instance.AddComponent<Stone>();
-                                    st.instance = stone.instance;
+                                    Stone newStone = stone.instance.instance.AddComponent<Stone>();
+                                    newStone.instance = stone.instance;
                                 }
 
                             }
@@ -1074,8 +1074,8 @@ namespace Survival
                             // reflects the amount before this yield.
                             stone.instance.stoneCount -= count;
 
-                            ITEM _item1 = inventory.AddItemFromDB_R(10001, count);
-                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[_item1.num].sprite, count);
+                            ITEM minedItem = inventory.AddItemFromDB_R(10001, count);
+                            InventoryMessageLine.AddMessage(ITEMS_DB.Instance.items[minedItem.num].sprite, count);
                             UISounds.PlaySound("food");
                         }
                         UISounds.PlaySoundWithAudioSource("mining");

@@ -36,15 +36,15 @@ namespace Survival
 				lightIntensity = Mathf.SmoothDamp(lightIntensity, 0.0f, ref lightIntensitySpeed, 0.5f);
 				// Flame emission follows the light: at half of maxLightIntensity it emits half of
 				// flameRate.
-				float k = lightIntensity/maxLightIntensity;
+				float fraction = lightIntensity/maxLightIntensity;
 				if (lightIntensity < 0.2f)
 				{
 					lightIntensity = 0.0f;
-					k = 0;
+					fraction = 0;
 					off = true;
 				}
 				light.intensity = lightIntensity;
-				flame.emissionRate = k*flameRate;
+				flame.emissionRate = fraction*flameRate;
 			}
 			}
 		}

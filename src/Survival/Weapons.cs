@@ -47,7 +47,7 @@ namespace Survival
 						// The model path comes from the weapon item and is loaded from Resources
 						// on every equip; the previous model was destroyed above, so only one
 						// model exists at a time.
-						weaponModel = Instantiate(Resources.Load<GameObject>(weapon.model)) as GameObject;		
+						weaponModel = Instantiate(Resources.Load<GameObject>(weapon.model));		
 
 						switch(weapon.wType) {
 							case ITEM.WeaponTYPE.Dagger:
@@ -509,28 +509,28 @@ namespace Survival
 		public void ResolveArmour() {
 			// Broken pieces count as zero; each slot is cast to armour, so only armour items may
 			// be put in these slots.
-			int r = 0;
+			int total = 0;
 			if(feet != null) {
 				ITEM_ARMOUR a = (ITEM_ARMOUR)feet;
-				r += a.broken ? 0 : a.armour;
+				total += a.broken ? 0 : a.armour;
 			}
 
 			if(legs != null) {
 				ITEM_ARMOUR a = (ITEM_ARMOUR)legs;
-				r += a.broken ? 0 : a.armour;
+				total += a.broken ? 0 : a.armour;
 			}
 
 			if(body != null) {
 				ITEM_ARMOUR a = (ITEM_ARMOUR)body;
-				r += a.broken ? 0 : a.armour;
+				total += a.broken ? 0 : a.armour;
 			}
 
 			if(head != null) {
 				ITEM_ARMOUR a = (ITEM_ARMOUR)head;
-				r += a.broken ? 0 : a.armour;
+				total += a.broken ? 0 : a.armour;
 			}
 
-			armour = r;
+			armour = total;
 		}
 
 		public void Attack()
@@ -582,7 +582,7 @@ namespace Survival
 								// Clearing any leftover projectile first keeps at most one
 								// projectile model attached to the player.
 								DeleteArrows();
-								bowArrowModel = Instantiate(Resources.Load<GameObject>(((ITEM_AMMO)ammo).model)) as GameObject;
+								bowArrowModel = Instantiate(Resources.Load<GameObject>(((ITEM_AMMO)ammo).model));
 								bowArrowModel.transform.SetParent(bowArrowPos, false);
 								bowArrowModel.transform.localPosition = Vector3.zero;
 								bowArrowModel.transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -633,20 +633,20 @@ namespace Survival
 				if(bowArrowModel != null) {
 					// Physics components are added only at release, so the nocked arrow follows
 					// the bow until then.
-					var r1 = bowArrowModel.AddComponent<Rigidbody>();
-					r1.mass = 0.1f;
-					r1.isKinematic = r1.useGravity = true;
+					var arrowBody = bowArrowModel.AddComponent<Rigidbody>();
+					arrowBody.mass = 0.1f;
+					arrowBody.isKinematic = arrowBody.useGravity = true;
 
-					Arrow a1 	= bowArrowModel.AddComponent<Arrow>();
+					Arrow arrow 	= bowArrowModel.AddComponent<Arrow>();
 
-					a1.lifeTime 			= 10f;
-					a1.enemyLayer 			= 15;
-					a1.collisionLayers 		= new int[]{11, 12, 13, 14, 15};
-					a1.damage 				= damage;
-					a1.child 				= bowArrowModel.transform.GetChild(0).gameObject;
-					a1.trail 				= bowArrowModel.GetComponent<TrailRenderer>();
+					arrow.lifeTime 			= 10f;
+					arrow.enemyLayer 			= 15;
+					arrow.collisionLayers 		= new int[]{11, 12, 13, 14, 15};
+					arrow.damage 				= damage;
+					arrow.child 				= bowArrowModel.transform.GetChild(0).gameObject;
+					arrow.trail 				= bowArrowModel.GetComponent<TrailRenderer>();
 						
-					a1.StartArrow(Camera.main.transform.forward * character.arrowVelocity);
+					arrow.StartArrow(Camera.main.transform.forward * character.arrowVelocity);
 
 					// detach from body
 					bowArrowModel.transform.parent = null;
@@ -683,20 +683,20 @@ namespace Survival
 					crossbowBoltModel.transform.position = crossbowBoltShotPos.position;
 					crossbowBoltModel.transform.rotation = crossbowBoltShotPos.rotation;
 
-					var r1 = crossbowBoltModel.AddComponent<Rigidbody>();
-					r1.mass = 0.1f;
-					r1.isKinematic = r1.useGravity = true;
+					var boltBody = crossbowBoltModel.AddComponent<Rigidbody>();
+					boltBody.mass = 0.1f;
+					boltBody.isKinematic = boltBody.useGravity = true;
 					
-					Arrow a1 	= crossbowBoltModel.AddComponent<Arrow>();
+					Arrow bolt 	= crossbowBoltModel.AddComponent<Arrow>();
 					
-					a1.lifeTime 			= 10f;
-					a1.enemyLayer 			= 15;
-					a1.collisionLayers 		= new int[]{11, 12, 13, 14, 15};
-					a1.damage 				= damage;
-					a1.child 				= crossbowBoltModel.transform.GetChild(0).gameObject;
-					a1.trail 				= crossbowBoltModel.GetComponent<TrailRenderer>();
+					bolt.lifeTime 			= 10f;
+					bolt.enemyLayer 			= 15;
+					bolt.collisionLayers 		= new int[]{11, 12, 13, 14, 15};
+					bolt.damage 				= damage;
+					bolt.child 				= crossbowBoltModel.transform.GetChild(0).gameObject;
+					bolt.trail 				= crossbowBoltModel.GetComponent<TrailRenderer>();
 					
-					a1.StartArrow(Camera.main.transform.forward * PlayerController.Instance.boltVelocity);
+					bolt.StartArrow(Camera.main.transform.forward * PlayerController.Instance.boltVelocity);
 
 					crossbowBoltModel = null;
 
@@ -731,7 +731,7 @@ namespace Survival
 			// is held.
 			if(rightHand.type == ITEM.ITEM_TYPE.Weapon && ((ITEM_WEAPON)rightHand).wType == ITEM.WeaponTYPE.Crossbow) {
 				if(ammo != null && ammo.type == ITEM.ITEM_TYPE.Ammo && ((ITEM_AMMO)ammo).aType == ITEM.AmmoTYPE.Bolt) {
-					crossbowBoltModel = Instantiate(Resources.Load<GameObject>(((ITEM_AMMO)ammo).model)) as GameObject;
+					crossbowBoltModel = Instantiate(Resources.Load<GameObject>(((ITEM_AMMO)ammo).model));
 					crossbowBoltModel.transform.SetParent(crossbowBoltModelPos, false);
 					crossbowBoltModel.transform.localPosition = Vector3.zero;
 					crossbowBoltModel.transform.localRotation = Quaternion.Euler(Vector3.zero);
