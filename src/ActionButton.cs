@@ -16,7 +16,7 @@ public class ActionButton
         Door
     };
     private ActionButtonType type;
-    private Image sprite;
+    private Image image;
     private Button button;
     private UnityAction TakeThing;
     private UnityAction OpenBonfire;
@@ -28,9 +28,9 @@ public class ActionButton
     /// Starts as None without touching the button, so existing listeners and the icon stay until a
     /// different type is set.
     /// </summary>
-    public ActionButton(Image _sprite, Button _button, UnityAction _takeThing, UnityAction _openBonfire, UnityAction _harvest, UnityAction _useDoor)
+    public ActionButton(Image _image, Button _button, UnityAction _takeThing, UnityAction _openBonfire, UnityAction _harvest, UnityAction _useDoor)
     {
-        sprite = _sprite;
+        image = _image;
         button = _button;
         TakeThing = _takeThing;
         OpenBonfire = _openBonfire;
@@ -62,19 +62,19 @@ public class ActionButton
                         button.onClick.AddListener(TakeThing);
                         // The path is relative to a Resources folder. If the sprite is missing,
                         // Load returns null and the image goes blank.
-                        sprite.sprite = Resources.Load<Sprite>("Pics/Hand");
+                        image.sprite = Resources.Load<Sprite>("Pics/Hand");
                         break;
                     case ActionButtonType.Bonfire:
                         button.onClick.AddListener(OpenBonfire);
-                        sprite.sprite = Resources.Load<Sprite>("_Items/Pics/Bonfire");
+                        image.sprite = Resources.Load<Sprite>("_Items/Pics/Bonfire");
                         break;
                     case ActionButtonType.Pumpkin:
                         button.onClick.AddListener(Harvest);
-                        sprite.sprite = Resources.Load<Sprite>("_Items/Pics/PumpkinGarden");
+                        image.sprite = Resources.Load<Sprite>("_Items/Pics/PumpkinGarden");
                         break;
                     case ActionButtonType.Door:
                         button.onClick.AddListener(UseDoor);
-                        sprite.sprite = Resources.Load<Sprite>("_Items/Pics/Door");
+                        image.sprite = Resources.Load<Sprite>("_Items/Pics/Door");
                         break;
                 }
             }

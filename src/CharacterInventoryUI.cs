@@ -324,10 +324,10 @@ public class CharacterInventoryUI : MonoBehaviour {
 		{
 			for (int j = bagCells.Count; j < inventory.items.Count; j++)
 			{
-				GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.bag.bagItemCellPrefab);
-				CHARACTER_UI_Bag_ItemCell component = gameObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();
-				bagCells.Add(component);
-				component.rtform.SetParent(Game.Instance.characterUI.bag.field, false);
+				GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.bag.bagItemCellPrefab);
+				CHARACTER_UI_Bag_ItemCell cell = cellObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();
+				bagCells.Add(cell);
+				cell.rtform.SetParent(Game.Instance.characterUI.bag.field, false);
 			}
 		}
 		for (int k = 0; k < inventory.items.Count; k++)
@@ -393,34 +393,34 @@ public class CharacterInventoryUI : MonoBehaviour {
 		Game.Instance.characterUI.bag.itemImage.sprite = selectedBagCell.image.sprite;
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Weapon)
 		{
-			ITEM_WEAPON weapon = (ITEM_WEAPON)(object)selectedBagCell.item;
+			ITEM_WEAPON weapon = (ITEM_WEAPON)selectedBagCell.item;
 			Game.Instance.characterUI.bag.itemDurability.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemDurability.text.text = Mathf.CeilToInt(weapon.durability) + " / " + weapon.maxDurability;
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Armour)
 		{
-			ITEM_ARMOUR armour = (ITEM_ARMOUR)(object)selectedBagCell.item;
+			ITEM_ARMOUR armour = (ITEM_ARMOUR)selectedBagCell.item;
 			Game.Instance.characterUI.bag.itemDurability.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemDurability.text.text = Mathf.CeilToInt(armour.durability) + " / " + armour.maxDurability;
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Weapon)
 		{
 			Game.Instance.characterUI.bag.itemDamage.go.SetActive(true);
-			Game.Instance.characterUI.bag.itemDamage.text.text = ((ITEM_WEAPON)(object)selectedBagCell.item).damage.ToString();
+			Game.Instance.characterUI.bag.itemDamage.text.text = ((ITEM_WEAPON)selectedBagCell.item).damage.ToString();
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Ammo)
 		{
 			Game.Instance.characterUI.bag.itemDamage.go.SetActive(true);
-			Game.Instance.characterUI.bag.itemDamage.text.text = ((ITEM_AMMO)(object)selectedBagCell.item).damage.ToString();
+			Game.Instance.characterUI.bag.itemDamage.text.text = ((ITEM_AMMO)selectedBagCell.item).damage.ToString();
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Armour)
 		{
 			Game.Instance.characterUI.bag.itemArmour.go.SetActive(true);
-			Game.Instance.characterUI.bag.itemArmour.text.text = ((ITEM_ARMOUR)(object)selectedBagCell.item).armour.ToString();
+			Game.Instance.characterUI.bag.itemArmour.text.text = ((ITEM_ARMOUR)selectedBagCell.item).armour.ToString();
 		}
 		if (selectedBagCell.item.ID == 100001)
 		{
-			ITEM_TORCH torch = (ITEM_TORCH)(object)selectedBagCell.item;
+			ITEM_TORCH torch = (ITEM_TORCH)selectedBagCell.item;
 			Game.Instance.characterUI.bag.itemTime.go.SetActive(true);
 			// Remaining torch time is shown as a percentage rounded up. time 30 of maxTime 120
 			// shows "25%".
@@ -429,12 +429,12 @@ public class CharacterInventoryUI : MonoBehaviour {
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Food)
 		{
 			Game.Instance.characterUI.bag.itemHP.go.SetActive(true);
-			Game.Instance.characterUI.bag.itemHP.text.text = ((ITEM_FOOD)(object)selectedBagCell.item).HP.ToString();
+			Game.Instance.characterUI.bag.itemHP.text.text = ((ITEM_FOOD)selectedBagCell.item).HP.ToString();
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Food)
 		{
 			Game.Instance.characterUI.bag.itemSP.go.SetActive(true);
-			Game.Instance.characterUI.bag.itemSP.text.text = ((ITEM_FOOD)(object)selectedBagCell.item).SP.ToString();
+			Game.Instance.characterUI.bag.itemSP.text.text = ((ITEM_FOOD)selectedBagCell.item).SP.ToString();
 		}
 		if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Food)
 		{
@@ -522,8 +522,8 @@ public class CharacterInventoryUI : MonoBehaviour {
 	{
 		if (selectedBagCell != null)
 		{
-			inventory.character.Satiety += ((ITEM_FOOD)(object)selectedBagCell.item).SP;
-			inventory.character.Health += ((ITEM_FOOD)(object)selectedBagCell.item).HP;
+			inventory.character.Satiety += ((ITEM_FOOD)selectedBagCell.item).SP;
+			inventory.character.Health += ((ITEM_FOOD)selectedBagCell.item).HP;
 			selectedBagCell.item.count--;
 			// Once the count drops to 1 the label goes blank, matching how UpdateBagCell shows
 			// single items.
@@ -540,7 +540,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 	{
 		if (selectedBagCell != null)
 		{
-			ITEM_BUILDING building = (ITEM_BUILDING)(object)selectedBagCell.item;
+			ITEM_BUILDING building = (ITEM_BUILDING)selectedBagCell.item;
 			// Weapon is put away before placing starts, and the bag closes so the player can
 			// position the building.
 			inventory.character.TakeInWeapon();
@@ -616,7 +616,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		if (item.type == ITEM.ITEM_TYPE.Weapon)
 		{
-			ITEM_WEAPON weapon = (ITEM_WEAPON)(object)item;
+			ITEM_WEAPON weapon = (ITEM_WEAPON)item;
 			Game.Instance.characterUI.bag.itemDamage.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemDamage.text.text = weapon.damage.ToString();
 			Game.Instance.characterUI.bag.itemDurability.go.SetActive(true);
@@ -624,7 +624,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		if (item.type == ITEM.ITEM_TYPE.Armour)
 		{
-			ITEM_ARMOUR armour = (ITEM_ARMOUR)(object)item;
+			ITEM_ARMOUR armour = (ITEM_ARMOUR)item;
 			Game.Instance.characterUI.bag.itemArmour.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemArmour.text.text = armour.armour.ToString();
 			Game.Instance.characterUI.bag.itemDurability.go.SetActive(true);
@@ -632,13 +632,13 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		if (item.type == ITEM.ITEM_TYPE.Ammo)
 		{
-			ITEM_AMMO ammo = (ITEM_AMMO)(object)item;
+			ITEM_AMMO ammo = (ITEM_AMMO)item;
 			Game.Instance.characterUI.bag.itemDamage.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemDamage.text.text = ammo.damage.ToString();
 		}
 		if (item.ID == 100001)
 		{
-			ITEM_TORCH torch = (ITEM_TORCH)(object)item;
+			ITEM_TORCH torch = (ITEM_TORCH)item;
 			Game.Instance.characterUI.bag.itemTime.go.SetActive(true);
 			Game.Instance.characterUI.bag.itemTime.text.text = Mathf.CeilToInt(100f * torch.time / torch.maxTime) + "%";
 		}
@@ -734,7 +734,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 		{
 			if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Weapon)
 			{
-				ITEM_WEAPON weapon = (ITEM_WEAPON)(object)selectedBagCell.item;
+				ITEM_WEAPON weapon = (ITEM_WEAPON)selectedBagCell.item;
 				// A broken weapon cannot be equipped, and the bag selection stays as it was.
 				if (weapon.broken)
 				{
@@ -774,7 +774,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 					{
 						if (inventory.character.weapons.Ammo.type == ITEM.ITEM_TYPE.Ammo)
 						{
-							ITEM.AmmoTYPE aType = ((ITEM_AMMO)(object)inventory.character.weapons.Ammo).aType;
+							ITEM.AmmoTYPE aType = ((ITEM_AMMO)inventory.character.weapons.Ammo).aType;
 							bool mismatched = (weapon.wType == ITEM.WeaponTYPE.Bow && aType != ITEM.AmmoTYPE.Arrow) || (weapon.wType == ITEM.WeaponTYPE.Crossbow && aType != ITEM.AmmoTYPE.Bolt);
 							if (mismatched)
 							{
@@ -797,7 +797,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 			}
 			else if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Ammo)
 			{
-				ITEM_AMMO ammo = (ITEM_AMMO)(object)selectedBagCell.item;
+				ITEM_AMMO ammo = (ITEM_AMMO)selectedBagCell.item;
 				if (ammo.aType == ITEM.AmmoTYPE.Arrow || ammo.aType == ITEM.AmmoTYPE.Bolt)
 				{
 					if (inventory.character.weapons.Ammo != null)
@@ -828,7 +828,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 					// the new ammo.
 					if (inventory.character.weapons.RightHand != null && inventory.character.weapons.RightHand.type == ITEM.ITEM_TYPE.Weapon)
 					{
-						ITEM.WeaponTYPE wType = ((ITEM_WEAPON)(object)inventory.character.weapons.RightHand).wType;
+						ITEM.WeaponTYPE wType = ((ITEM_WEAPON)inventory.character.weapons.RightHand).wType;
 						if (wType == ITEM.WeaponTYPE.Bow)
 						{
 							if (ammo.aType != ITEM.AmmoTYPE.Arrow)
@@ -850,7 +850,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 			}
 			else if (selectedBagCell.item.type == ITEM.ITEM_TYPE.Armour)
 			{
-				ITEM_ARMOUR armour = (ITEM_ARMOUR)(object)selectedBagCell.item;
+				ITEM_ARMOUR armour = (ITEM_ARMOUR)selectedBagCell.item;
 				ITEM previousArmour = null;
 				// Only the four listed armour types are handled. For any other armType no slot
 				// changes, yet the item is still removed from the bag.
@@ -972,7 +972,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 				}
 				else if (inventory.character.weapons.LeftHand.type == ITEM.ITEM_TYPE.Other && inventory.character.weapons.LeftHand.ID == 100001)
 				{
-					ITEM_TORCH torch = (ITEM_TORCH)(object)inventory.character.weapons.LeftHand;
+					ITEM_TORCH torch = (ITEM_TORCH)inventory.character.weapons.LeftHand;
 					// A torch is treated as unused when its time is within 0.001% of maxTime,
 					// which absorbs float drift. Only such torches merge into a stack of equally
 					// unused torches. A partly burnt torch always gets its own bag entry so that
@@ -986,7 +986,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 							{
 								continue;
 							}
-							ITEM_TORCH stackTorch = (ITEM_TORCH)(object)item;
+							ITEM_TORCH stackTorch = (ITEM_TORCH)item;
 							if (stackTorch.time >= 0.99999f * stackTorch.maxTime)
 							{
 								stackTorch.count++;
@@ -1018,7 +1018,7 @@ public class CharacterInventoryUI : MonoBehaviour {
 				// ammo slot.
 				if (inventory.character.weapons.RightHand != null && inventory.character.weapons.RightHand.type == ITEM.ITEM_TYPE.Weapon)
 				{
-					ITEM.WeaponTYPE wType = ((ITEM_WEAPON)(object)inventory.character.weapons.RightHand).wType;
+					ITEM.WeaponTYPE wType = ((ITEM_WEAPON)inventory.character.weapons.RightHand).wType;
 					if (wType == ITEM.WeaponTYPE.Bow || wType == ITEM.WeaponTYPE.Crossbow)
 					{
 						inventory.character.weapons.Used = inventory.character.weapons.Used;
@@ -1093,10 +1093,10 @@ public class CharacterInventoryUI : MonoBehaviour {
 		{
 			for (int j = containerCells.Count; j < container.items.Count; j++)
 			{
-				GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.container.containerItemCellPrefab);
-				CHARACTER_UI_Bag_ItemCell component = gameObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();
-				containerCells.Add(component);
-				component.rtform.SetParent(Game.Instance.characterUI.container.field, false);
+				GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.container.containerItemCellPrefab);
+				CHARACTER_UI_Bag_ItemCell cell = cellObject.GetComponent<CHARACTER_UI_Bag_ItemCell>();
+				containerCells.Add(cell);
+				cell.rtform.SetParent(Game.Instance.characterUI.container.field, false);
 			}
 		}
 		for (int k = 0; k < container.items.Count; k++)
@@ -1207,9 +1207,9 @@ public class CharacterInventoryUI : MonoBehaviour {
 			{
 				if (list.type == item.type)
 				{
-					GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingItemCellPref);
+					GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingItemCellPref);
 					// A fresh local per iteration, so each click handler selects its own cell.
-					CHARACTER_UI_CraftingItem _craftingItem = gameObject.GetComponent<CHARACTER_UI_CraftingItem>();
+					CHARACTER_UI_CraftingItem _craftingItem = cellObject.GetComponent<CHARACTER_UI_CraftingItem>();
 					_craftingItem.rtform.SetParent(list.field, false);
 					_craftingItem.craftingItem = item;
 					_craftingItem.itemImage.sprite = item.itemInBD.sprite;
@@ -1220,41 +1220,41 @@ public class CharacterInventoryUI : MonoBehaviour {
 					list.itemList.Add(_craftingItem);
 				}
 			}
-			foreach (CHARACTER_UI_ExCraft.CHARACTER_UI_ExCraft_Type list2 in Game.Instance.characterUI.exCraft.lists)
+			foreach (CHARACTER_UI_ExCraft.CHARACTER_UI_ExCraft_Type exList in Game.Instance.characterUI.exCraft.lists)
 			{
-				if (list2.type == item.type)
+				if (exList.type == item.type)
 				{
-					GameObject gameObject2 = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingItemCellPref);
-					CHARACTER_UI_CraftingItem _craftingItem = gameObject2.GetComponent<CHARACTER_UI_CraftingItem>();
-					_craftingItem.rtform.SetParent(list2.field, false);
+					GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingItemCellPref);
+					CHARACTER_UI_CraftingItem _craftingItem = cellObject.GetComponent<CHARACTER_UI_CraftingItem>();
+					_craftingItem.rtform.SetParent(exList.field, false);
 					_craftingItem.craftingItem = item;
 					_craftingItem.itemImage.sprite = item.itemInBD.sprite;
 					_craftingItem.button.onClick.AddListener(delegate
 					{
 						OnSelectExCraftingItem(_craftingItem);
 					});
-					list2.itemList.Add(_craftingItem);
+					exList.itemList.Add(_craftingItem);
 				}
 			}
 		}
-		foreach (CHARACTER_UI_CommonCraft.CHARACTER_UI_CommonCraft_Type list3 in Game.Instance.characterUI.commonCraft.lists)
+		foreach (CHARACTER_UI_CommonCraft.CHARACTER_UI_CommonCraft_Type list in Game.Instance.characterUI.commonCraft.lists)
 		{
-			for (int j = 0; j < list3.itemList.Count; j++)
+			for (int j = 0; j < list.itemList.Count; j++)
 			{
 				// Grid of 5 columns, 80 px across and 85 px down. Item 7 is at row 1, column 2,
 				// which is (160, -85).
 				int row = j / 5;
 				int column = j - row * 5;
-				list3.itemList[j].rtform.anchoredPosition = new Vector2(80 * column, -85 * row);
+				list.itemList[j].rtform.anchoredPosition = new Vector2(80 * column, -85 * row);
 			}
 		}
-		foreach (CHARACTER_UI_ExCraft.CHARACTER_UI_ExCraft_Type list4 in Game.Instance.characterUI.exCraft.lists)
+		foreach (CHARACTER_UI_ExCraft.CHARACTER_UI_ExCraft_Type exList in Game.Instance.characterUI.exCraft.lists)
 		{
-			for (int k = 0; k < list4.itemList.Count; k++)
+			for (int k = 0; k < exList.itemList.Count; k++)
 			{
 				int row = k / 5;
 				int column = k - row * 5;
-				list4.itemList[k].rtform.anchoredPosition = new Vector2(80 * column, -85 * row);
+				exList.itemList[k].rtform.anchoredPosition = new Vector2(80 * column, -85 * row);
 			}
 		}
 	}
@@ -1277,14 +1277,14 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		foreach (CraftingIngredient ingredient in selectedCommonCraftingItem.craftingItem.ingredients)
 		{
-			GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingIngredientCellPref);
-			CHARACTER_UI_CraftingIngredient component = gameObject.GetComponent<CHARACTER_UI_CraftingIngredient>();
-			component.ingredient = ingredient;
-			component.ingredientCount.text = component.ingredient.count.ToString();
-			component.ingredientImage.sprite = component.ingredient.itemInBD.sprite;
-			component.rtform.SetParent(Game.Instance.characterUI.commonCraft.ingredientsField, false);
-			component.rtform.anchoredPosition = new Vector2(Game.Instance.characterUI.commonCraft.ingredientsList.Count * 60, 0f);
-			Game.Instance.characterUI.commonCraft.ingredientsList.Add(component);
+			GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.commonCraft.craftingIngredientCellPref);
+			CHARACTER_UI_CraftingIngredient ingredientCell = cellObject.GetComponent<CHARACTER_UI_CraftingIngredient>();
+			ingredientCell.ingredient = ingredient;
+			ingredientCell.ingredientCount.text = ingredientCell.ingredient.count.ToString();
+			ingredientCell.ingredientImage.sprite = ingredientCell.ingredient.itemInBD.sprite;
+			ingredientCell.rtform.SetParent(Game.Instance.characterUI.commonCraft.ingredientsField, false);
+			ingredientCell.rtform.anchoredPosition = new Vector2(Game.Instance.characterUI.commonCraft.ingredientsList.Count * 60, 0f);
+			Game.Instance.characterUI.commonCraft.ingredientsList.Add(ingredientCell);
 		}
 		CheckCommonCraftingItem();
 	}
@@ -1306,9 +1306,9 @@ public class CharacterInventoryUI : MonoBehaviour {
 		Game.Instance.characterUI.commonCraft.countText.text = "0";
 		if (Game.Instance.characterUI.commonCraft.ingredientsList != null)
 		{
-			foreach (CHARACTER_UI_CraftingIngredient ingredients in Game.Instance.characterUI.commonCraft.ingredientsList)
+			foreach (CHARACTER_UI_CraftingIngredient ingredientCell in Game.Instance.characterUI.commonCraft.ingredientsList)
 			{
-				Object.Destroy(ingredients.rtform.gameObject);
+				Object.Destroy(ingredientCell.rtform.gameObject);
 			}
 			Game.Instance.characterUI.commonCraft.ingredientsList = null;
 		}
@@ -1325,23 +1325,23 @@ public class CharacterInventoryUI : MonoBehaviour {
 		bool available = true;
 		if (selectedCommonCraftingItem != null)
 		{
-			foreach (CHARACTER_UI_CraftingIngredient ingredients in Game.Instance.characterUI.commonCraft.ingredientsList)
+			foreach (CHARACTER_UI_CraftingIngredient ingredientCell in Game.Instance.characterUI.commonCraft.ingredientsList)
 			{
 				bool found = false;
 				foreach (ITEM item in inventory.items)
 				{
-					if (item.ID == ingredients.ingredient.itemInBD.item.ID)
+					if (item.ID == ingredientCell.ingredient.itemInBD.item.ID)
 					{
-						ingredients.ingredientCount.text = ingredients.ingredient.count * selectedCommonCraftingItemCount + "/" + item.count;
-						if (item.count >= ingredients.ingredient.count * selectedCommonCraftingItemCount)
+						ingredientCell.ingredientCount.text = ingredientCell.ingredient.count * selectedCommonCraftingItemCount + "/" + item.count;
+						if (item.count >= ingredientCell.ingredient.count * selectedCommonCraftingItemCount)
 						{
-							ingredients.ingredientCount.color = new Color(0f, 1f, 0f);
-							ingredients.ingredientBackground.color = new Color(0f, 0.5f, 0f, 0.5f);
+							ingredientCell.ingredientCount.color = new Color(0f, 1f, 0f);
+							ingredientCell.ingredientBackground.color = new Color(0f, 0.5f, 0f, 0.5f);
 						}
 						else
 						{
-							ingredients.ingredientCount.color = new Color(1f, 0f, 0f);
-							ingredients.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
+							ingredientCell.ingredientCount.color = new Color(1f, 0f, 0f);
+							ingredientCell.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
 							available = false;
 						}
 						found = true;
@@ -1351,9 +1351,9 @@ public class CharacterInventoryUI : MonoBehaviour {
 				// An ingredient absent from the bag shows zero held and blocks crafting.
 				if (!found)
 				{
-					ingredients.ingredientCount.text = ingredients.ingredient.count * selectedCommonCraftingItemCount + "/0";
-					ingredients.ingredientCount.color = new Color(1f, 0f, 0f);
-					ingredients.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
+					ingredientCell.ingredientCount.text = ingredientCell.ingredient.count * selectedCommonCraftingItemCount + "/0";
+					ingredientCell.ingredientCount.color = new Color(1f, 0f, 0f);
+					ingredientCell.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
 					available = false;
 				}
 			}
@@ -1416,14 +1416,14 @@ public class CharacterInventoryUI : MonoBehaviour {
 		}
 		foreach (CraftingIngredient ingredient in selectedExCraftingItem.craftingItem.ingredients)
 		{
-			GameObject gameObject = Object.Instantiate(Game.Instance.characterUI.exCraft.craftingIngredientCellPref);
-			CHARACTER_UI_CraftingIngredient component = gameObject.GetComponent<CHARACTER_UI_CraftingIngredient>();
-			component.ingredient = ingredient;
-			component.ingredientCount.text = component.ingredient.count.ToString();
-			component.ingredientImage.sprite = component.ingredient.itemInBD.sprite;
-			component.rtform.SetParent(Game.Instance.characterUI.exCraft.ingredientsField, false);
-			component.rtform.anchoredPosition = new Vector2(Game.Instance.characterUI.exCraft.ingredientsList.Count * 60, 0f);
-			Game.Instance.characterUI.exCraft.ingredientsList.Add(component);
+			GameObject cellObject = Object.Instantiate(Game.Instance.characterUI.exCraft.craftingIngredientCellPref);
+			CHARACTER_UI_CraftingIngredient ingredientCell = cellObject.GetComponent<CHARACTER_UI_CraftingIngredient>();
+			ingredientCell.ingredient = ingredient;
+			ingredientCell.ingredientCount.text = ingredientCell.ingredient.count.ToString();
+			ingredientCell.ingredientImage.sprite = ingredientCell.ingredient.itemInBD.sprite;
+			ingredientCell.rtform.SetParent(Game.Instance.characterUI.exCraft.ingredientsField, false);
+			ingredientCell.rtform.anchoredPosition = new Vector2(Game.Instance.characterUI.exCraft.ingredientsList.Count * 60, 0f);
+			Game.Instance.characterUI.exCraft.ingredientsList.Add(ingredientCell);
 		}
 		CheckExCraftingItem();
 	}
@@ -1441,9 +1441,9 @@ public class CharacterInventoryUI : MonoBehaviour {
 		Game.Instance.characterUI.exCraft.countText.text = "0";
 		if (Game.Instance.characterUI.exCraft.ingredientsList != null)
 		{
-			foreach (CHARACTER_UI_CraftingIngredient ingredients in Game.Instance.characterUI.exCraft.ingredientsList)
+			foreach (CHARACTER_UI_CraftingIngredient ingredientCell in Game.Instance.characterUI.exCraft.ingredientsList)
 			{
-				Object.Destroy(ingredients.rtform.gameObject);
+				Object.Destroy(ingredientCell.rtform.gameObject);
 			}
 			Game.Instance.characterUI.exCraft.ingredientsList = null;
 		}
@@ -1458,23 +1458,23 @@ public class CharacterInventoryUI : MonoBehaviour {
 		bool available = true;
 		if (selectedExCraftingItem != null)
 		{
-			foreach (CHARACTER_UI_CraftingIngredient ingredients in Game.Instance.characterUI.exCraft.ingredientsList)
+			foreach (CHARACTER_UI_CraftingIngredient ingredientCell in Game.Instance.characterUI.exCraft.ingredientsList)
 			{
 				bool found = false;
 				foreach (ITEM item in inventory.items)
 				{
-					if (item.ID == ingredients.ingredient.itemInBD.item.ID)
+					if (item.ID == ingredientCell.ingredient.itemInBD.item.ID)
 					{
-						ingredients.ingredientCount.text = ingredients.ingredient.count * selectedExCraftingItemCount + "/" + item.count;
-						if (item.count >= ingredients.ingredient.count * selectedExCraftingItemCount)
+						ingredientCell.ingredientCount.text = ingredientCell.ingredient.count * selectedExCraftingItemCount + "/" + item.count;
+						if (item.count >= ingredientCell.ingredient.count * selectedExCraftingItemCount)
 						{
-							ingredients.ingredientCount.color = new Color(0f, 1f, 0f);
-							ingredients.ingredientBackground.color = new Color(0f, 0.5f, 0f, 0.5f);
+							ingredientCell.ingredientCount.color = new Color(0f, 1f, 0f);
+							ingredientCell.ingredientBackground.color = new Color(0f, 0.5f, 0f, 0.5f);
 						}
 						else
 						{
-							ingredients.ingredientCount.color = new Color(1f, 0f, 0f);
-							ingredients.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
+							ingredientCell.ingredientCount.color = new Color(1f, 0f, 0f);
+							ingredientCell.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
 							available = false;
 						}
 						found = true;
@@ -1483,9 +1483,9 @@ public class CharacterInventoryUI : MonoBehaviour {
 				}
 				if (!found)
 				{
-					ingredients.ingredientCount.text = ingredients.ingredient.count * selectedExCraftingItemCount + "/0";
-					ingredients.ingredientCount.color = new Color(1f, 0f, 0f);
-					ingredients.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
+					ingredientCell.ingredientCount.text = ingredientCell.ingredient.count * selectedExCraftingItemCount + "/0";
+					ingredientCell.ingredientCount.color = new Color(1f, 0f, 0f);
+					ingredientCell.ingredientBackground.color = new Color(0.5f, 0f, 0f, 0.5f);
 					available = false;
 				}
 			}

@@ -132,12 +132,12 @@ public class InventoryMessageLine : MonoBehaviour
                 messageObject.rtform.anchoredPosition = new Vector2(0, vertPosition);
 
                 // Alpha comes from the prefab's curve, sampled in seconds since start.
-                var value = messageObject.opacityCurve.Evaluate(timer);
+                var alpha = messageObject.opacityCurve.Evaluate(timer);
                 Color imgColor = messageObject.image.color;
                 Color textColor = messageObject.text.color;
 
-                imgColor.a = value;
-                textColor.a = value;
+                imgColor.a = alpha;
+                textColor.a = alpha;
 
                 messageObject.image.color = imgColor;
                 messageObject.text.color = textColor;
