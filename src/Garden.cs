@@ -44,7 +44,7 @@ public class Garden : MonoBehaviour
 					Destroy(plant.gameObject);
 				}
 
-				GameObject plantGO = (GameObject)Instantiate(Resources.Load<GameObject>("Farming/Pumpkin"));
+				GameObject plantGO = Instantiate(Resources.Load<GameObject>("Farming/Pumpkin"));
 
 				plantGO.name = "Pumpkin";
 				plant = plantGO.transform;

@@ -147,9 +147,9 @@ namespace Survival
 			// Instantiates the highlight model named by hlModel. That prefab must carry a
 			// TempBuildingItem component, or the next line fails.
 			GameObject go = Instantiate (Resources.Load<GameObject> (_building.hlModel));
-			TempBuildingItem temp = go.GetComponent<TempBuildingItem> ();
-			go.name = temp.name;
-			return temp;
+			TempBuildingItem tempItem = go.GetComponent<TempBuildingItem> ();
+			go.name = tempItem.name;
+			return tempItem;
 		}
 
 		public void Cancel()
@@ -348,27 +348,27 @@ namespace Survival
 					// new piece. Each must reach terrain within its range (3 from the centre, 2.19
 					// from the corners), so a snapped foundation cannot hang over a drop or rest
 					// on another structure.
-					Ray ray2 = new Ray (item.transform.TransformPoint (1.4f, 1, 1.4f), Vector3.down);
-					RaycastHit hit2 = new RaycastHit ();
+					Ray probeRay = new Ray (item.transform.TransformPoint (1.4f, 1, 1.4f), Vector3.down);
+					RaycastHit probeHit = new RaycastHit ();
 					for (int i = 0; i < 5; i++) {
 						if (i == 0) {
-							ray2 = new Ray (item.transform.TransformPoint (0, 1, 0), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (0, 1, 0), Vector3.down);
 						}
 						if (i == 1) {
-							ray2 = new Ray (item.transform.TransformPoint (1.4f, 0.19f, 1.4f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (1.4f, 0.19f, 1.4f), Vector3.down);
 						}
 						if (i == 2) {
-							ray2 = new Ray (item.transform.TransformPoint (1.4f, 0.19f, -1.4f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (1.4f, 0.19f, -1.4f), Vector3.down);
 						}
 						if (i == 3) {
-							ray2 = new Ray (item.transform.TransformPoint (-1.4f, 0.19f, 1.4f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (-1.4f, 0.19f, 1.4f), Vector3.down);
 						}
 						if (i == 4) {
-							ray2 = new Ray (item.transform.TransformPoint (-1.4f, 0.19f, -1.4f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (-1.4f, 0.19f, -1.4f), Vector3.down);
 						}
-						if (Physics.Raycast (ray2, out hit2, (i == 0 ? 3 : 2.19f), layerMask)) {
+						if (Physics.Raycast (probeRay, out probeHit, (i == 0 ? 3 : 2.19f), layerMask)) {
 					
-							if (hit2.collider.gameObject.layer != terrainLayer) {
+							if (probeHit.collider.gameObject.layer != terrainLayer) {
 								return false;
 							}
 						} else {
@@ -382,17 +382,17 @@ namespace Survival
 				} else {
 			
 					Vector3[] posGround = new Vector3[4];
-					Ray ray2 = new Ray (item.transform.TransformPoint (1.4f, 1, 1.4f), Vector3.down);
-					RaycastHit hit2 = new RaycastHit ();
+					Ray probeRay = new Ray (item.transform.TransformPoint (1.4f, 1, 1.4f), Vector3.down);
+					RaycastHit probeHit = new RaycastHit ();
 
 					for (int i = 0; i < 4; i++) {
 						// The ternaries walk the four corners in order (+x,+z), (-x,+z), (-x,-z),
 						// (+x,-z). Each probe starts 1 unit above the preview and must land on
 						// terrain within 6 units.
-						ray2 = new Ray (item.transform.TransformPoint (i < 1 || i > 2 ? 1.4f : -1.4f, 1, i > 1 ? -1.4f : 1.4f), Vector3.down);
-						if (Physics.Raycast (ray2, out hit2, 6f, layerMask)) {
-							if (hit2.collider.gameObject.layer == terrainLayer) {
-								posGround [i] = hit2.point;
+						probeRay = new Ray (item.transform.TransformPoint (i < 1 || i > 2 ? 1.4f : -1.4f, 1, i > 1 ? -1.4f : 1.4f), Vector3.down);
+						if (Physics.Raycast (probeRay, out probeHit, 6f, layerMask)) {
+							if (probeHit.collider.gameObject.layer == terrainLayer) {
+								posGround [i] = probeHit.point;
 							} else {
 								return false;
 							}
@@ -651,27 +651,27 @@ namespace Survival
 
 					// Same probing as for foundations but on a 0.95 half-size footprint. Each
 					// probe reaches only 2 units down from 1 above the piece.
-					Ray ray2 = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
-					RaycastHit hit2 = new RaycastHit ();
+					Ray probeRay = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
+					RaycastHit probeHit = new RaycastHit ();
 					for (int i = 0; i < 5; i++) {
 						if (i == 0) {
-							ray2 = new Ray (item.transform.TransformPoint (0, 1, 0), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (0, 1, 0), Vector3.down);
 						}
 						if (i == 1) {
-							ray2 = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
 						}
 						if (i == 2) {
-							ray2 = new Ray (item.transform.TransformPoint (0.95f, 1, -0.95f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (0.95f, 1, -0.95f), Vector3.down);
 						}
 						if (i == 3) {
-							ray2 = new Ray (item.transform.TransformPoint (-0.95f, 1, 0.95f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (-0.95f, 1, 0.95f), Vector3.down);
 						}
 						if (i == 4) {
-							ray2 = new Ray (item.transform.TransformPoint (-0.95f, 1, -0.95f), Vector3.down);
+							probeRay = new Ray (item.transform.TransformPoint (-0.95f, 1, -0.95f), Vector3.down);
 						}
-						if (Physics.Raycast (ray2, out hit2, 2f, layerMask)) {
+						if (Physics.Raycast (probeRay, out probeHit, 2f, layerMask)) {
 
-							if (hit2.collider.gameObject.layer != terrainLayer) {
+							if (probeHit.collider.gameObject.layer != terrainLayer) {
 								return false;
 							}
 						} else {
@@ -685,14 +685,14 @@ namespace Survival
 				} else {
 				
 					Vector3[] posGround = new Vector3[4];
-					Ray ray2 = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
-					RaycastHit hit2 = new RaycastHit ();
+					Ray probeRay = new Ray (item.transform.TransformPoint (0.95f, 1, 0.95f), Vector3.down);
+					RaycastHit probeHit = new RaycastHit ();
 
 					for (int i = 0; i < 4; i++) {
-						ray2 = new Ray (item.transform.TransformPoint (i < 1 || i > 2 ? 0.95f : -0.95f, 1, i > 1 ? -0.95f : 0.95f), Vector3.down);
-						if (Physics.Raycast (ray2, out hit2, 2f, layerMask)) {
-							if (hit2.collider.gameObject.layer == terrainLayer) {
-								posGround [i] = hit2.point;
+						probeRay = new Ray (item.transform.TransformPoint (i < 1 || i > 2 ? 0.95f : -0.95f, 1, i > 1 ? -0.95f : 0.95f), Vector3.down);
+						if (Physics.Raycast (probeRay, out probeHit, 2f, layerMask)) {
+							if (probeHit.collider.gameObject.layer == terrainLayer) {
+								posGround [i] = probeHit.point;
 							} else {
 								return false;
 							}

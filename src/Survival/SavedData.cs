@@ -34,29 +34,29 @@ namespace Survival{
 			root.AppendChild(mapUsage);
 			mapUsage.InnerText = mapUsed?"used":"notused";
 			
-			XmlElement node1 = doc.CreateElement("Player");
-			root.AppendChild(node1);
+			XmlElement playerNode = doc.CreateElement("Player");
+			root.AppendChild(playerNode);
 			
 			XmlElement playerPosition = doc.CreateElement("Position");
-			node1.AppendChild(playerPosition);
+			playerNode.AppendChild(playerPosition);
 			playerPosition.InnerText = player.transform.position.x.ToString("F4")+";"+player.transform.position.y.ToString("F4")+";"+player.transform.position.z.ToString("F4");
 			
 			XmlElement playerRotation = doc.CreateElement("Rotation");
-			node1.AppendChild(playerRotation);
+			playerNode.AppendChild(playerRotation);
 			playerRotation.InnerText = player.transform.rotation.eulerAngles.y.ToString("F4");
 			
 			XmlElement playerHealth = doc.CreateElement("Health");
-			node1.AppendChild(playerHealth);
+			playerNode.AppendChild(playerHealth);
 			// Health is stored as a fraction of maxHealth, so a save still fits if maxHealth
 			// changes: 50 of 100 is written as "0.5000" and loads as half of the new maximum.
 			playerHealth.InnerText = (player.Health/player.maxHealth).ToString("F4");
 			
 			XmlElement playerSatiety = doc.CreateElement("Satiety");
-			node1.AppendChild(playerSatiety);
+			playerNode.AppendChild(playerSatiety);
 			playerSatiety.InnerText = player.Satiety.ToString("F4");
 			
 			XmlElement playerOxygen = doc.CreateElement("Oxygen");
-			node1.AppendChild(playerOxygen);
+			playerNode.AppendChild(playerOxygen);
 			playerOxygen.InnerText = player.Oxygen.ToString("F4");
 			
 			XmlElement dayValue = doc.CreateElement("Daytime");
@@ -401,8 +401,8 @@ namespace Survival{
 					player.weapons.Head = LoadItemData(head[0]);
 				}
 				
-				char[] charSeparators1 = new char[] {';'};
-				char[] charSeparators2 = new char[] {':'};
+				char[] recordSeparators = new char[] {';'};
+				char[] fieldSeparators = new char[] {':'};
 				
 				XmlNodeList buildingsNode = doc.SelectNodes("Save/Buildings/Building");
 				foreach(XmlNode bnode in buildingsNode){
@@ -426,42 +426,42 @@ namespace Survival{
 						case BuildingType.Furnace: bList = _building.furnaces; path = "_Items/Buildings/Furnace"; break;
 					}
 
-					string[] data = buildingData.Split(charSeparators1, StringSplitOptions.RemoveEmptyEntries);
+					string[] data = buildingData.Split(recordSeparators, StringSplitOptions.RemoveEmptyEntries);
 					// Guards against an element that holds only separators.
 					if(data.Length > 0 && data[0] != string.Empty){
 						foreach(string element in data){
-							string[] tformData = element.Split(charSeparators2, StringSplitOptions.RemoveEmptyEntries);
-							Vector3 pos1 = new Vector3(float.Parse(tformData[0]), float.Parse(tformData[1]), float.Parse(tformData[2]));
-							Vector3 rot1 = new Vector3(float.Parse(tformData[3]), float.Parse(tformData[4]), float.Parse(tformData[5]));
+							string[] tformData = element.Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
+							Vector3 position = new Vector3(float.Parse(tformData[0]), float.Parse(tformData[1]), float.Parse(tformData[2]));
+							Vector3 eulerAngles = new Vector3(float.Parse(tformData[3]), float.Parse(tformData[4]), float.Parse(tformData[5]));
 						
 							GameObject build = GameObject.Instantiate(Resources.Load<GameObject>(path));
-							build.transform.position = pos1;
-							build.transform.eulerAngles = rot1;
+							build.transform.position = position;
+							build.transform.eulerAngles = eulerAngles;
 							bList.Add(build.transform);
 						}
 					}
 				}
 
 				XmlNodeList gardensNode = doc.SelectNodes("Save/Gardens/Garden");
-				foreach(XmlNode bnode in gardensNode){
-					Garden.PlantType _type = (Garden.PlantType)int.Parse(bnode.Attributes["type"].InnerText);
-					string buildingData = bnode.InnerText;
+				foreach(XmlNode gnode in gardensNode){
+					Garden.PlantType _type = (Garden.PlantType)int.Parse(gnode.Attributes["type"].InnerText);
+					string gardenData = gnode.InnerText;
 					
-					string[] data = buildingData.Split(charSeparators1, StringSplitOptions.RemoveEmptyEntries);
+					string[] data = gardenData.Split(recordSeparators, StringSplitOptions.RemoveEmptyEntries);
 					if(data.Length > 0 && data[0] != string.Empty){
 						foreach(string element in data){
-							string[] tformData = element.Split(charSeparators2, StringSplitOptions.RemoveEmptyEntries);
-							Vector3 pos1 = new Vector3(float.Parse(tformData[0]), float.Parse(tformData[1]), float.Parse(tformData[2]));
-							Vector3 rot1 = new Vector3(float.Parse(tformData[3]), float.Parse(tformData[4]), float.Parse(tformData[5]));
+							string[] tformData = element.Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
+							Vector3 position = new Vector3(float.Parse(tformData[0]), float.Parse(tformData[1]), float.Parse(tformData[2]));
+							Vector3 eulerAngles = new Vector3(float.Parse(tformData[3]), float.Parse(tformData[4]), float.Parse(tformData[5]));
 							float _timer = float.Parse(tformData[6]);
-							GameObject childObj = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("_Items/Buildings/Garden"), pos1, Quaternion.Euler(rot1));
+							GameObject gardenObj = GameObject.Instantiate(Resources.Load<GameObject>("_Items/Buildings/Garden"), position, Quaternion.Euler(eulerAngles));
 							// The prefab is given a new Garden component here. Type and timer are
 							// set before Reset so that Reset sees the saved values.
-							Garden child = childObj.AddComponent<Garden>();
-							_building.gardens.Add(child);
-							child.Type = _type;
-							child.timer = _timer;
-							child.Reset();
+							Garden garden = gardenObj.AddComponent<Garden>();
+							_building.gardens.Add(garden);
+							garden.Type = _type;
+							garden.timer = _timer;
+							garden.Reset();
 						}
 					}
 				}
@@ -471,18 +471,18 @@ namespace Survival{
 				string treesData = doc.SelectSingleNode("Save/Trees").InnerText;
 				
 				if(treesData != string.Empty){
-					char[] charSeparators3 = new char[] {';'};
-					char[] charSeparators4 = new char[] {','};
+					char[] treeRecordSeparators = new char[] {';'};
+					char[] treeFieldSeparators = new char[] {','};
 					
-					string[] trees = treesData.Split(charSeparators3,System.StringSplitOptions.RemoveEmptyEntries);
+					string[] trees = treesData.Split(treeRecordSeparators,System.StringSplitOptions.RemoveEmptyEntries);
 					
 					foreach(string tree in trees){
-						string[] treeData =  tree.Split(charSeparators4,System.StringSplitOptions.RemoveEmptyEntries);
-						int treePos = int.Parse(treeData[0]);
+						string[] treeData =  tree.Split(treeFieldSeparators,System.StringSplitOptions.RemoveEmptyEntries);
+						int treeKey = int.Parse(treeData[0]);
 						
 						// Keys are tree ids from this location's dictionary. An id that is not
 						// present throws KeyNotFoundException.
-						Trees.TreeInstance treeInst = _location.trees.dictionary[treePos];
+						Trees.TreeInstance treeInst = _location.trees.dictionary[treeKey];
 						
 						bool destroyed = int.Parse(treeData[1])>0;
 						
@@ -514,16 +514,16 @@ namespace Survival{
 					string stonesData = stonesNode.InnerText;
 					
 					if(stonesData != string.Empty){
-						char[] charSeparators5 = new char[] {';'};
-						char[] charSeparators6 = new char[] {','};
+						char[] stoneRecordSeparators = new char[] {';'};
+						char[] stoneFieldSeparators = new char[] {','};
 						
-						string[] stones = stonesData.Split(charSeparators5,System.StringSplitOptions.RemoveEmptyEntries);
+						string[] stones = stonesData.Split(stoneRecordSeparators,System.StringSplitOptions.RemoveEmptyEntries);
 						
 						foreach(string stone in stones){
-							string[] stoneData =  stone.Split(charSeparators6,System.StringSplitOptions.RemoveEmptyEntries);
-							int stonePos = int.Parse(stoneData[0]);
+							string[] stoneData =  stone.Split(stoneFieldSeparators,System.StringSplitOptions.RemoveEmptyEntries);
+							int stoneKey = int.Parse(stoneData[0]);
 							
-							Stones.StoneInstance stoneInst = _location.stones.dictionary[stonePos];
+							Stones.StoneInstance stoneInst = _location.stones.dictionary[stoneKey];
 							
 							bool destroyed = int.Parse(stoneData[1])>0;
 							
