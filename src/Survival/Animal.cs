@@ -270,8 +270,8 @@ namespace Survival
                                     // cannot be hit makes the animal give up and wait.
                                     if (attackDelay < 0)
                                     {
-                                        HitableObject ho = target.GetComponent<HitableObject>();
-                                        if (ho != null)
+                                        HitableObject hitable = target.GetComponent<HitableObject>();
+                                        if (hitable != null)
                                         {
                                             TryHit();
                                         }
@@ -428,13 +428,13 @@ namespace Survival
         {
             if (target != null)
             {
-                HitableObject ho = target.GetComponent<HitableObject>();
+                HitableObject hitable = target.GetComponent<HitableObject>();
 
                 float dist2target = Vector3.Distance(target.position, transform.position);
 
-                if (dist2target < attackDistanceMax && ho != null)
+                if (dist2target < attackDistanceMax && hitable != null)
                 {
-                    ho.GetHit(damage * UnityEngine.Random.Range(0.75f, 1.25f));
+                    hitable.GetHit(damage * UnityEngine.Random.Range(0.75f, 1.25f));
                 }
             }
         }
@@ -551,9 +551,9 @@ namespace Survival
                 }
 
                 // The trigger is presumably what lets the player detect the container.
-                SphereCollider sc = gameObject.AddComponent<SphereCollider>();
-                sc.radius = 0.5f;
-                sc.isTrigger = true;
+                SphereCollider trigger = gameObject.AddComponent<SphereCollider>();
+                trigger.radius = 0.5f;
+                trigger.isTrigger = true;
             }
         }
 

@@ -70,8 +70,8 @@ namespace Survival
                 }
                 // Removal happens after the loop, because changing deadAnimals inside the foreach
                 // would throw.
-                foreach (AnimalPRMS obj in toRemove)
-                    deadAnimals.Remove(obj);
+                foreach (AnimalPRMS animal in toRemove)
+                    deadAnimals.Remove(animal);
             }
         }
 
@@ -157,11 +157,11 @@ namespace Survival
                             // curve value of 0.5 with 8 stored entries allows Mathf.RoundToInt(4)
                             // = 4 live animals.
                             float time = levelScript.dayTimer / levelScript.dayLength;
-                            int currentAnimals = Mathf.RoundToInt(iterator.animalTiming.Evaluate(time) * iterator.animalInstances.Count);
+                            int allowedAnimals = Mathf.RoundToInt(iterator.animalTiming.Evaluate(time) * iterator.animalInstances.Count);
                             // Removal uses a strict greater-than while creation uses
                             // greater-or-equal, so at exactly the allowed count nothing is created
                             // and nothing is removed.
-                            if(iterator.animalCount > currentAnimals)
+                            if(iterator.animalCount > allowedAnimals)
                             {
                                 toDestroy = true;
                             }
@@ -207,8 +207,8 @@ namespace Survival
                         if (toCreate)
                         {
                             float time = levelScript.dayTimer / levelScript.dayLength;
-                            int currentAnimals = Mathf.RoundToInt(iterator.animalTiming.Evaluate(time) * iterator.animalInstances.Count);
-                            if(iterator.animalCount >= currentAnimals)
+                            int allowedAnimals = Mathf.RoundToInt(iterator.animalTiming.Evaluate(time) * iterator.animalInstances.Count);
+                            if(iterator.animalCount >= allowedAnimals)
                             {
                                 toCreate = false;
                             }
@@ -260,8 +260,8 @@ namespace Survival
         // Создание животного
         public Animal CreateAnAnimal(AnimalData data, Vector3 pos)
         {
-            GameObject a = Instantiate(data.animalPrefab, pos, Quaternion.identity);
-            Animal animal = a.GetComponent<Animal>();
+            GameObject animalObject = Instantiate(data.animalPrefab, pos, Quaternion.identity);
+            Animal animal = animalObject.GetComponent<Animal>();
             return animal;
         }
 

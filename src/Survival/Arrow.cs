@@ -56,12 +56,12 @@ namespace Survival
 
 							// Damage is only dealt when the collider's rigidbody carries a
 							// HitableObject, scaled randomly by 0.8 to 1.2.
-							HitableObject house = hit.collider.attachedRigidbody != null ?
+							HitableObject hitable = hit.collider.attachedRigidbody != null ?
 								hit.collider.attachedRigidbody.gameObject.GetComponent<HitableObject>() : null;
 
-							if (house != null)
+							if (hitable != null)
 							{
-								house.GetHit(damage*Random.Range(0.8f, 1.2f));
+								hitable.GetHit(damage*Random.Range(0.8f, 1.2f));
 								UISounds.PlaySoundWithAudioSource("bag");
 
 								PlayerController.Instance.bowTargetLabelTimer = 4.0f;

@@ -34,10 +34,10 @@ namespace Survival
 
 				if (!trails[0].enabled)
 				{
-					foreach (TrailRenderer tr in trails)
+					foreach (TrailRenderer trail in trails)
 					{
-						tr.enabled = true;
-						tr.gameObject.SetActive(true);
+						trail.enabled = true;
+						trail.gameObject.SetActive(true);
 					}
 				}
 
@@ -61,7 +61,7 @@ namespace Survival
 					Vector3 forward = (currentPos - prevPos).normalized;
 					Vector3 up = model.transform.up;
 					Vector3 left = Vector3.Cross(forward, up);
-					Vector3 right = left.normalized;
+					Vector3 side = left.normalized;
 
 					float magnitude = Vector3.Distance(prevPos, currentPos);
 
@@ -71,20 +71,20 @@ namespace Survival
 					// previous position, over the frame's distance plus that unit, so hits are
 					// caught across the spinning model's width.
 					if (Physics.CapsuleCast(
-					        prevPos - forward*1.0f - right*0.25f,
-					        prevPos - forward*1.0f + right*0.25f,
+					        prevPos - forward*1.0f - side*0.25f,
+					        prevPos - forward*1.0f + side*0.25f,
 					        0.2f, forward, out hit, magnitude + 1.0f, layerMask))
 					{
 						if(hit.collider.gameObject.layer == enemyLayer)
 						{
 							// Same damage and target rules as the arrow: random 0.8 to 1.2 damage
 							// and a 4-second bow target label.
-							HitableObject house = hit.collider.attachedRigidbody != null ?
+							HitableObject hitable = hit.collider.attachedRigidbody != null ?
 								hit.collider.attachedRigidbody.gameObject.GetComponent<HitableObject>() : null;
 
-							if (house != null)
+							if (hitable != null)
 							{
-								house.GetHit(damage*Random.Range(0.8f, 1.2f));
+								hitable.GetHit(damage*Random.Range(0.8f, 1.2f));
 								UISounds.PlaySoundWithAudioSource("bag");
 
 								PlayerController.Instance.bowTargetLabelTimer = 4.0f;

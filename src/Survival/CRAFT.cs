@@ -57,16 +57,15 @@ namespace Survival
 
 								}
 
-								int IDCRAFT=int.Parse(xmlItems[i].Attributes["itemID"].InnerText);
+								int itemID=int.Parse(xmlItems[i].Attributes["itemID"].InnerText);
 								
 								// Linear search for the first matching ID; if none matches,
 								// itemInBD keeps its default value.
-								foreach(ITEMS_DB.ItemWithSprite ins in ITEMS_DB.Instance.items)
+								foreach(ITEMS_DB.ItemWithSprite dbItem in ITEMS_DB.Instance.items)
 									{
-										if(ins.item.ID==IDCRAFT)
+										if(dbItem.item.ID==itemID)
 											{
-											ITEMS_DB.ItemWithSprite m=ins;
-											items[i].itemInBD=m;
+											items[i].itemInBD=dbItem;
 											break;
 											}
 									}
@@ -85,12 +84,11 @@ namespace Survival
 													items[i].ingredients[j]=new CraftingIngredient();
 													int idIngridient=int.Parse(ingredients[j].Attributes["itemID"].InnerText);
 
-														foreach(ITEMS_DB.ItemWithSprite ing in ITEMS_DB.Instance.items)
+														foreach(ITEMS_DB.ItemWithSprite dbItem in ITEMS_DB.Instance.items)
 															{
-																if(ing.item.ID==idIngridient)
+																if(dbItem.item.ID==idIngridient)
 																	{
-																		ITEMS_DB.ItemWithSprite m=ing;
-																	items[i].ingredients[j].itemInBD=m;
+																	items[i].ingredients[j].itemInBD=dbItem;
 																	
 																	break;
 																	}

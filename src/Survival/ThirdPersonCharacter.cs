@@ -99,10 +99,10 @@ namespace Survival
 		{
 			// The deltaTime check avoids dividing by zero while paused.
 			if (m_IsGrounded && Time.deltaTime > 0) {
-				Vector3 v = (m_Animator.deltaPosition * m_MoveSpeedMultiplier) / Time.deltaTime;
+				Vector3 velocity = (m_Animator.deltaPosition * m_MoveSpeedMultiplier) / Time.deltaTime;
 				// Vertical velocity is kept from physics so animation does not cancel falling.
-				v.y = m_Rigidbody.velocity.y;
-				m_Rigidbody.velocity = v;
+				velocity.y = m_Rigidbody.velocity.y;
+				m_Rigidbody.velocity = velocity;
 			}
 		}
 
