@@ -149,35 +149,35 @@ public class LocationController : MonoBehaviour {
     playerLimitsMin = chunkGroop[groupX, groupZ].chunks[chunkX, chunkZ].minPosition - new Vector2(10.0f, 10.0f);
     playerLimitsMax = chunkGroop[groupX, groupZ].chunks[chunkX, chunkZ].maxPosition + new Vector2(10.0f, 10.0f);
 
-    LocationChunksMask lgm = new LocationChunksMask(groupX, groupZ, chunkX, chunkZ);
+    LocationChunksMask mask = new LocationChunksMask(groupX, groupZ, chunkX, chunkZ);
 
     // Groups outside the 2x2 block spanned by the current group and its neighbours are set Far;
     // Far is skipped if already set.
     for (int i = 0; i < xGroupCount; i++) {
       for (int j = 0; j < zGroupCount; j++) {
-        bool set1 = i == lgm.minGroupIndex[0] || i == lgm.maxGroupIndex[0];
-        bool set2 = j == lgm.minGroupIndex[1] || j == lgm.maxGroupIndex[1];
+        bool inBlockX = i == mask.minGroupIndex[0] || i == mask.maxGroupIndex[0];
+        bool inBlockZ = j == mask.minGroupIndex[1] || j == mask.maxGroupIndex[1];
 
-        if (!set1 || !set2) {
+        if (!inBlockX || !inBlockZ) {
           chunkGroop[i, j].SetFar();
         }
       }
     }
 
-    for (int i = 0; i < lgm.nearGroups.Length; i++) {
-      int[] groups = new int[] { lgm.nearGroups[i].groupIndexes[0], lgm.nearGroups[i].groupIndexes[1] };
+    for (int i = 0; i < mask.nearGroups.Length; i++) {
+      int[] groupIndexes = new int[] { mask.nearGroups[i].groupIndexes[0], mask.nearGroups[i].groupIndexes[1] };
 
       // Neighbour indexes can be -1 or past the last group at the grid edge, so those entries are
       // ignored.
-      if (groups[0] > -1 && groups[0] < xGroupCount && groups[1] > -1 && groups[1] < zGroupCount) {
-        LocationChunkGoup group = chunkGroop[lgm.nearGroups[i].groupIndexes[0], lgm.nearGroups[i].groupIndexes[1]];
-        group.SetNear(lgm.nearGroups[i].chunks);
+      if (groupIndexes[0] > -1 && groupIndexes[0] < xGroupCount && groupIndexes[1] > -1 && groupIndexes[1] < zGroupCount) {
+        LocationChunkGoup group = chunkGroop[mask.nearGroups[i].groupIndexes[0], mask.nearGroups[i].groupIndexes[1]];
+        group.SetNear(mask.nearGroups[i].chunks);
       }
     }
 
     // Current is applied last so it wins over any Near or Far state given above.
-    if (chunkGroop[lgm.currentIndex[0], lgm.currentIndex[1]].state != LocationChunkGoup.LocationChunkGoupState.Current) {
-      LocationChunkGoup group = chunkGroop[lgm.currentIndex[0], lgm.currentIndex[1]];
+    if (chunkGroop[mask.currentIndex[0], mask.currentIndex[1]].state != LocationChunkGoup.LocationChunkGoupState.Current) {
+      LocationChunkGoup group = chunkGroop[mask.currentIndex[0], mask.currentIndex[1]];
       group.SetCurrent();
     }
   }

@@ -230,7 +230,7 @@ public class Stones {
               else if (dist <= distanceQuad) {
                 if (inst.instance == null) {
                   // The model is chosen by state, so state must stay within models.Length.
-                  inst.instance = MonoBehaviour.Instantiate(inst.models[inst.state], inst.position, inst.rotation) as GameObject;
+                  inst.instance = MonoBehaviour.Instantiate(inst.models[inst.state], inst.position, inst.rotation);
                   inst.instance.transform.parent = chunks[i, j].parent;
                   inst.instance.name = "Stone_";
 
@@ -238,8 +238,8 @@ public class Stones {
 
                   // The Stone component links the scene object back to its record so changes reach
                   // the shared instance.
-                  Stone st = inst.instance.AddComponent<Stone>();
-                  st.instance = inst;
+                  Stone stone = inst.instance.AddComponent<Stone>();
+                  stone.instance = inst;
                 }
 
                 if (dist <= input[k].shadowDistanceQuad) {

@@ -33,10 +33,10 @@ public class Tree : MonoBehaviour {
 			timer = 0;
 
 			// Removing the collider stops further hits while the tree falls.
-			Collider c = GetComponent<Collider>();
-			if(c != null)
+			Collider treeCollider = GetComponent<Collider>();
+			if(treeCollider != null)
 			{
-				Destroy(c);
+				Destroy(treeCollider);
 			}
 		}
 	}
@@ -50,9 +50,9 @@ public class Tree : MonoBehaviour {
 			if(timer < 6f)
 			{
 				timer += Time.fixedDeltaTime;
-				float a = fallingCurve.Evaluate(timer);
+				float angle = fallingCurve.Evaluate(timer);
 				transform.rotation = originalRotation;
-				transform.RotateAround(transform.position, sideDirection, a);
+				transform.RotateAround(transform.position, sideDirection, angle);
 			}
 			else
 			{

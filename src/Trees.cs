@@ -260,7 +260,7 @@ public class Trees
 								chunks[i, j].parent = new GameObject("Trees_" + i.ToString() + "_" + j.ToString()).transform;
 								for (int k=0; k<treeTypeCount; ++k)
 								{
-									int lodCount = input[k].lods.Length-1;
+									int lastLodIndex = input[k].lods.Length-1;
 									foreach (TreeInstance ti in chunks[i, j].subChunks[k].instances)
 									{
 										if (ti.destroyed)
@@ -268,11 +268,11 @@ public class Trees
 											continue;
 										}
 										
-										ti.instance = (GameObject)Object.Instantiate(input[k].lods[lodCount].prefab, ti.position, ti.rotation);
+										ti.instance = Object.Instantiate(input[k].lods[lastLodIndex].prefab, ti.position, ti.rotation);
 										ti.instance.transform.parent = chunks[i, j].parent;
 										ti.instance.name = "FarTree";
 										ti.renderer = ti.instance.GetComponent<Renderer>();
-										ti.lodNumber = lodCount;
+										ti.lodNumber = lastLodIndex;
 									}
 								}
 								chunks[i, j].state = TreesChunk.TreesChunkState.Far;
@@ -281,7 +281,7 @@ public class Trees
 							{
 								for (int k=0; k<treeTypeCount; ++k)
 								{
-									int lodCount = input[k].lods.Length-1;
+									int lastLodIndex = input[k].lods.Length-1;
 									foreach (TreeInstance ti in chunks[i, j].subChunks[k].instances)
 									{
 										if (ti.destroyed)
@@ -289,17 +289,17 @@ public class Trees
 											continue;
 										}
 										
-										if (ti.lodNumber != lodCount)
+										if (ti.lodNumber != lastLodIndex)
 										{
 											if (ti.instance != null)
 											{
 												Object.Destroy(ti.instance);
 											}
-											ti.instance = (GameObject)Object.Instantiate(input[k].lods[lodCount].prefab, ti.position, ti.rotation);
+											ti.instance = Object.Instantiate(input[k].lods[lastLodIndex].prefab, ti.position, ti.rotation);
 											ti.instance.transform.parent = chunks[i, j].parent;
 											ti.instance.name = "FarTree";
 											ti.renderer = ti.instance.GetComponent<Renderer>();
-											ti.lodNumber = lodCount;
+											ti.lodNumber = lastLodIndex;
 										}
 									}
 								}
@@ -321,7 +321,7 @@ public class Trees
 
 					for (int k=0; k<treeTypeCount; ++k)
 					{
-						int treeLODCount = input[k].lods.Length-1;
+						int lastLodIndex = input[k].lods.Length-1;
 
 						foreach (TreeInstance ti in chunks[i, j].subChunks[k].instances)
 						{
@@ -331,11 +331,11 @@ public class Trees
 							}
 
 							float sqrMagnitude = (currentCameraPos - ti.position).sqrMagnitude;
-							int lodIndex = treeLODCount;
+							int lodIndex = lastLodIndex;
 							// Walks from the farthest LOD toward 0 and stops at the first
 							// threshold the tree is not inside, so distances must shrink as the
 							// index drops.
-							for (int n=treeLODCount; n>-1; --n)
+							for (int n=lastLodIndex; n>-1; --n)
 							{
 								if (sqrMagnitude < input[k].lods[n].distanceQuad)
 								{
@@ -349,7 +349,7 @@ public class Trees
 
 							if (isNeededCreation)
 							{
-								ti.instance = (GameObject)Object.Instantiate(input[k].lods[lodIndex].prefab, ti.position, ti.rotation);
+								ti.instance = Object.Instantiate(input[k].lods[lodIndex].prefab, ti.position, ti.rotation);
 								ti.instance.transform.parent = chunks[i, j].parent;
 								ti.instance.name = "Tree_LOD";
 								ti.renderer = ti.instance.GetComponent<Renderer>();
@@ -368,7 +368,7 @@ public class Trees
 								// Unlike the far path there is no null check, so this relies on
 								// every live tree in a Near chunk already having an instance.
 								Object.Destroy(ti.instance);
-								ti.instance = (GameObject)Object.Instantiate(input[k].lods[lodIndex].prefab, ti.position, ti.rotation);
+								ti.instance = Object.Instantiate(input[k].lods[lodIndex].prefab, ti.position, ti.rotation);
 								ti.instance.transform.parent = chunks[i, j].parent;
 								ti.instance.name = "Tree_LOD";
 								ti.renderer = ti.instance.GetComponent<Renderer>();
