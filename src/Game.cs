@@ -265,14 +265,14 @@ public class Game : MonoBehaviour {
 		state = GameState.Pause;
 	}
 
-	public void OnSaveButton(int sn)
+	public void OnSaveButton(int slot)
 	{
 		string time = System.DateTime.Now.ToShortDateString() + " - " + System.DateTime.Now.ToShortTimeString();
-		SavedData.Save(sn,
+		SavedData.Save(slot,
 		               time,
 		               LocationController.Instance, PlayerController.Instance, Level.Instance, Building.Instance);
-		// sn must be a valid index into saveDates.
-		saveDates[sn].text = time;
+		// slot must be a valid index into saveDates.
+		saveDates[slot].text = time;
 		OnCloseSavesButton();
 	}
 

@@ -55,8 +55,8 @@ public class ITEMS_DB {
 			// The element text holds "HP,SP". For example, "20,5" gives HP 20 and SP 5. Fewer than
 			// two comma-separated fields throws IndexOutOfRangeException, and non-numeric fields
 			// throw FormatException.
-			String foodName = foodList[i].InnerText;
-			String[] foodStats = foodName.Split(delimiters);
+			String foodStatsText = foodList[i].InnerText;
+			String[] foodStats = foodStatsText.Split(delimiters);
 			food[i].HP = int.Parse(foodStats[0]);
 			food[i].SP = int.Parse(foodStats[1]);
 		}

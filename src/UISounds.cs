@@ -6,14 +6,14 @@ public class UISounds : MonoBehaviour {
 
 	public AudioSource audioSource;
 
-	private System.Collections.Generic.Dictionary<string, AudioClip> dictionary;
+	private System.Collections.Generic.Dictionary<string, AudioClip> clips;
 
 	/// <summary>
 	/// Builds the player from the "UISounds" resource and keeps it across scene loads.
 	/// </summary>
 	private static void LoadInstance()
 	{
-		GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("UISounds"));
+		GameObject go = Instantiate(Resources.Load<GameObject>("UISounds"));
 		Instance = go.GetComponent<UISounds>();
 		Instance.Init();
 
@@ -22,19 +22,19 @@ public class UISounds : MonoBehaviour {
 
 	private void Init()
 	{
-		dictionary = new System.Collections.Generic.Dictionary<string, AudioClip>();
+		clips = new System.Collections.Generic.Dictionary<string, AudioClip>();
 		
 		// Only these names are keys; any other name passed to PlaySound throws
 		// KeyNotFoundException.
-		dictionary.Add("click", 		Resources.Load<AudioClip>("Sounds/click"));
-		dictionary.Add("attack", 		Resources.Load<AudioClip>("Sounds/attack"));
-		dictionary.Add("food", 			Resources.Load<AudioClip>("Sounds/food"));
-		dictionary.Add("death", 		Resources.Load<AudioClip>("Sounds/death"));
-		dictionary.Add("bag", 			Resources.Load<AudioClip>("Sounds/bag"));
-		dictionary.Add("inventory", 	Resources.Load<AudioClip>("Sounds/inventory"));
-		dictionary.Add("paper", 		Resources.Load<AudioClip>("Sounds/paper"));
-		dictionary.Add("tree", 			Resources.Load<AudioClip>("Sounds/tree"));
-		dictionary.Add("mining", 		Resources.Load<AudioClip>("Sounds/mining"));
+		clips.Add("click", 		Resources.Load<AudioClip>("Sounds/click"));
+		clips.Add("attack", 		Resources.Load<AudioClip>("Sounds/attack"));
+		clips.Add("food", 			Resources.Load<AudioClip>("Sounds/food"));
+		clips.Add("death", 		Resources.Load<AudioClip>("Sounds/death"));
+		clips.Add("bag", 			Resources.Load<AudioClip>("Sounds/bag"));
+		clips.Add("inventory", 	Resources.Load<AudioClip>("Sounds/inventory"));
+		clips.Add("paper", 		Resources.Load<AudioClip>("Sounds/paper"));
+		clips.Add("tree", 			Resources.Load<AudioClip>("Sounds/tree"));
+		clips.Add("mining", 		Resources.Load<AudioClip>("Sounds/mining"));
 	}
 	
 
@@ -43,7 +43,7 @@ public class UISounds : MonoBehaviour {
 	/// </summary>
 	public void Play(string clipName)
 	{
-		audioSource.PlayOneShot(dictionary[clipName]);
+		audioSource.PlayOneShot(clips[clipName]);
 	}
 	
 	/// <summary>
@@ -51,7 +51,7 @@ public class UISounds : MonoBehaviour {
 	/// </summary>
 	private void PlayWithAudioSource(string clipName)
 	{
-		Instance.audioSource.clip = dictionary[clipName];
+		Instance.audioSource.clip = clips[clipName];
 		audioSource.Play();
 	}
 

@@ -74,20 +74,20 @@ public class UITextTween : MonoBehaviour {
 				// smooth back-and-forth pulse.
 				alpha -= 2;
 			}
-			var temp = Mathf.Clamp01 (Mathf.Abs(alpha));
+			var pulse = Mathf.Clamp01 (Mathf.Abs(alpha));
 			switch (type) {
 			case Type.alpha:
 				foreach (Text text in texts) {
 					var tempColor = text.color;
 					// Opacity stays between tweeningMinValue and 1, for example 0.3 to 1 with a
 					// minimum of 0.3.
-					tempColor.a = this.tweeningMinValue + temp * (1f-tweeningMinValue);
+					tempColor.a = this.tweeningMinValue + pulse * (1f-tweeningMinValue);
 					text.color = tempColor;
 				}
 				break;
 			case Type.size:
 				// The scale runs from 1.25 at phase 0 to 0.75 at phase 1.
-				float tweenValue = 1.25f - temp * 0.5f;
+				float tweenValue = 1.25f - pulse * 0.5f;
 				for (int i = 0; i < texts.Length; i++) {
 					texts [i].rectTransform.sizeDelta = originalSizes [i] * tweenValue;
 				}

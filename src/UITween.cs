@@ -68,20 +68,20 @@ public class UITween : MonoBehaviour {
 				// This keeps the phase in -1 to 1.
 				alpha -= 2;
 			}
-			var temp = Mathf.Clamp01 (Mathf.Abs(alpha));
+			var pulse = Mathf.Clamp01 (Mathf.Abs(alpha));
 			switch (type) {
 			case Type.alpha:
 				foreach (Image sprite in sprites) {
 					var tempColor = sprite.color;
 					// Unlike the text version, no minimum is set here, so the image fades fully
 					// out at phase 0.
-					tempColor.a = temp;
+					tempColor.a = pulse;
 					sprite.color = tempColor;
 				}
 				break;
 			case Type.size:
 				// The scale runs from 1.25 at phase 0 to 0.75 at phase 1.
-				float tweenValue = 1.25f - temp * 0.5f;
+				float tweenValue = 1.25f - pulse * 0.5f;
 				for (int i = 0; i < sprites.Length; i++) {
 					sprites [i].rectTransform.sizeDelta = originalSizes [i] * tweenValue;
 				}

@@ -30,16 +30,16 @@ public class gBanner : MonoBehaviour {
 		
 		Debug.LogError (wwwBanId.text);
 		
-		string tmp_linkStr = wwwBanId.text;
+		string idDigits = wwwBanId.text;
 		
 		// A single character plus a space is parsed, so the id is always 0 to 9. Stops on a
 		// request error, an empty body, or a non-digit.
-		if (!string.IsNullOrEmpty (wwwBanId.error) || string.IsNullOrEmpty (tmp_linkStr) ||
-		    !int.TryParse (tmp_linkStr [UnityEngine.Random.Range (0, tmp_linkStr.Length)] + " ", out bannerId))
+		if (!string.IsNullOrEmpty (wwwBanId.error) || string.IsNullOrEmpty (idDigits) ||
+		    !int.TryParse (idDigits [UnityEngine.Random.Range (0, idDigits.Length)] + " ", out bannerId))
 		{
 			yield break;
 		}
-		Debug.Log (tmp_linkStr);
+		Debug.Log (idDigits);
 		WWW wwwLinkId = new WWW(bannerServerURL + "link/" + bannerId.ToString() + ".txt");
 		
 		yield return wwwLinkId;
