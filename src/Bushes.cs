@@ -176,7 +176,7 @@ public class Bushes {
               }
               else if (dist <= distanceQuad) {
                 if (inst.instance == null) {
-                  inst.instance = MonoBehaviour.Instantiate(input[k].prefab, inst.position, inst.rotation) as GameObject;
+                  inst.instance = MonoBehaviour.Instantiate(input[k].prefab, inst.position, inst.rotation);
                   inst.instance.transform.parent = chunks[i, j].parent;
                   inst.instance.name = "Bush";
 

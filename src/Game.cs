@@ -24,11 +24,11 @@ public class Game : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Seconds since the last pause ad; while _adSimple is set, further ads are held back until
+	/// Seconds since the last pause ad; while _adShown is set, further ads are held back until
 	/// this passes 40.
 	/// </summary>
 	private float _adTime;
-	private bool _adSimple;
+	private bool _adShown;
 
 	public GameState state;
 
@@ -81,7 +81,7 @@ public class Game : MonoBehaviour {
 	{
 		// Ad cooldown: once an ad is shown, ShowAd does nothing for about 40 seconds of scaled
 		// time.
-		if (_adSimple)
+		if (_adShown)
 		{
 			if (_adTime < 40)
 			{
@@ -90,7 +90,7 @@ public class Game : MonoBehaviour {
 			else
 			{
 				_adTime = 0;
-				_adSimple = false;
+				_adShown = false;
 			}
 		}
 		switch (state)
@@ -307,10 +307,10 @@ public class Game : MonoBehaviour {
 
 	public void ShowAd()
 	{
-		if (!_adSimple && UnityEngine.Advertisements.Advertisement.IsReady("video"))
+		if (!_adShown && UnityEngine.Advertisements.Advertisement.IsReady("video"))
 		{
 			UnityEngine.Advertisements.Advertisement.Show("video");
-			_adSimple = true;
+			_adShown = true;
 		}
 	}
 

@@ -4,7 +4,7 @@ using UnityEngine.Advertisements;
 
 public class MainMenu : MonoBehaviour {
 	
-	private bool _adSimple;
+	private bool _adShown;
 	
 	public GameObject newGameButton;
 	public GameObject continueButton;
@@ -69,10 +69,10 @@ public class MainMenu : MonoBehaviour {
 	void Update()
 	{
 		// Shows one video ad per visit to the menu, as soon as it is ready.
-		if (!_adSimple && UnityEngine.Advertisements.Advertisement.IsReady("video"))
+		if (!_adShown && UnityEngine.Advertisements.Advertisement.IsReady("video"))
 		{
 			UnityEngine.Advertisements.Advertisement.Show("video");
-			_adSimple = true;
+			_adShown = true;
 		}
 		if (Input.GetKeyUp(KeyCode.Escape))
 		{
